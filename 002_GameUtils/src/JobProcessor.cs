@@ -38,7 +38,7 @@ namespace GameUtils
             m_thread = new System.Threading.Thread(Run);
             m_thread.Name = "JALDALIX Thread " + m_id;
             m_thread.Priority = m_threadPriority;
-            m_thread.SetApartmentState(ApartmentState.MTA);
+            m_thread.TrySetApartmentState(ApartmentState.MTA);
             m_thread.Start();
         }
         public void Stop()

@@ -4,27 +4,6 @@ using System.Collections.Generic;
 
 namespace GameUtils
 {
-	public interface ITask
-	{
-		string ID();
-
-		bool Pause { get; set; }
-		double TimeRemaining { get; set; }
-
-		bool NeverEnds { get; }
-		bool Complete { get; set;}
-		bool Canceled { get; set;}
-
-		double Duration { get; set; }
-
-		DateTime DueTime();
-		DateTime StartTime();
-
-		double IntervalDuration { get; }
-
-		void Callback(object data);
-	}
-
     /// TimerTaskBase is used as a base class that can be extended to create a
     /// custom timer task.
     public class TimerTaskBase : ITask
