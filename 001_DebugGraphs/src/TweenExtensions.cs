@@ -137,7 +137,7 @@ public static class TweenExtensions
     /// Copies the transforms and passes them to the Transform overload; a null entry in list
     /// throws.
     /// </summary>
-    public static void Begin<T>(GameObject[] list, float duration, SetupValues<T> setupValues, EventDelegate.Callback onFinished) where T : UITweener
+    public static void Begin<T>(this GameObject[] list, float duration, SetupValues<T> setupValues, EventDelegate.Callback onFinished) where T : UITweener
     {
         var transformList = new Transform[list.Length];
         
@@ -152,7 +152,7 @@ public static class TweenExtensions
     /// Adds a new T to each object with EaseIn, forces redraws, then lets setupValues override the
     /// duration, method or endpoints. setupValues gets the index in list.
     /// </summary>
-    public static void Begin<T>(Transform[] list, float duration, SetupValues<T> setupValues, EventDelegate.Callback onFinished) where T : UITweener
+    public static void Begin<T>(this Transform[] list, float duration, SetupValues<T> setupValues, EventDelegate.Callback onFinished) where T : UITweener
     {
         bool callOnFinishedOnce = false;
         int len = list.Length;

@@ -42,6 +42,11 @@ namespace UnityEngine
         {
             return m_gameObject.GetComponentInParent<T>();
         }
+
+        public void SendMessage(string methodName)
+        {
+            m_gameObject.SendMessage(methodName);
+        }
     }
 
     public class Behaviour : Component

@@ -136,11 +136,11 @@ namespace UnityEngine
             }
             try
             {
-                return method.Invoke(target, args);
+                return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Debug.LogError(e.InnerException);
+                Debug.LogError(e);
                 return null;
             }
         }

@@ -117,6 +117,34 @@ namespace UnityEngine
             }
         }
 
+        /// <summary> Calls the method on every script of this object, with the value when it takes one. </summary>
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var c in m_components.ToArray())
+            {
+                if (c is MonoBehaviour && !c.m_destroyed)
+                {
+                    bool withValue = EngineLoop.FindMethod(c.GetType(), methodName, 1) != null;
+                    if (withValue || EngineLoop.FindMethod(c.GetType(), methodName, 0) != null)
+                    {
+                        received = true;
+                        EngineLoop.Send(c, methodName, withValue ? new[] { value } : new object[0]);
+                    }
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        /// <summary> The first active object of that name. </summary>
+        public static GameObject Find(string name)
+        {
+            return EngineLoop.s_objects.Find(go => go.name == name && go.activeInHierarchy);
+        }
+
         public T GetComponentInParent<T>()
         {
             for (Transform t = m_transform; t != null; t = t.parent)

@@ -210,6 +210,12 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary> The live scripts of that type, in every loaded object. </summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return EngineLoop.s_behaviours.FindAll(b => b is T && !b.m_destroyed && b.gameObject.activeInHierarchy).ConvertAll(b => (T)(Object)b).ToArray();
+        }
+
         public static void Destroy(Object obj, float t = 0f)
         {
             if (!IsNull(obj))

@@ -9,6 +9,16 @@ namespace UnityEngine
 {
     public class Application
     {
+        public static bool isEditor
+        {
+            get { return false; }
+        }
+
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.LinuxPlayer; }
+        }
+
         /// <summary> GAME_DATA_PATH when set, else a folder of the user's local application data. </summary>
         public static string persistentDataPath
         {
