@@ -17,6 +17,29 @@ public abstract class EngineTest : IDisposable
         EngineLoop.Reset();
     }
 
+    /// <summary> Starts the game in its "Game" scene, through the game's own start code. </summary>
+    protected static void StartGame()
+    {
+        GameScenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+        EngineLoop.RunFrame();
+    }
+
+    protected static GameObject Find(string name)
+    {
+        GameObject found = null;
+        foreach (GameObject root in EngineLoop.RootObjects())
+        {
+            found = found ?? GameUtils.JALDALIXUtil.FindGameObject(root, name);
+        }
+        return found;
+    }
+
+    protected static void Tap(string name)
+    {
+        Find(name).SendMessage("OnClick");
+    }
+
     public virtual void Dispose()
     {
         EngineLoop.Reset();

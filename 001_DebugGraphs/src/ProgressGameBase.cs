@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using GameUtils;
 using UnityEngine;
 
 /// <summary>
@@ -7,12 +10,144 @@ using UnityEngine;
 /// </summary>
 public class ProgressGameBase : MonoBehaviour
 {
-    /// <summary> The whole persistent game state. </summary>
+    /// <summary> The whole persistent game state: public fields, saved by the Binarizer and set by name by SetGameData. </summary>
+    [Serializable]
     public class State
     {
+        public int m_version = Versions.GameState.CLAIM_RESET_FIXUP_0;
+        public DateTime m_lastSaved;
+        public double m_funds;
+        public double m_sessionEarnings;
+        public Scienmetic m_sessionEarningsSci;
+        public double m_lifetimeEarnings;
+        public Scienmetic m_lifetimeEarningsSci;
+        public double m_lastWeekEndEarnings;
+        public int m_storeCurrency;
+        public Dictionary<string, ProgressController.PCState> m_progressControllerState = new Dictionary<string, ProgressController.PCState>();
+        /// <summary> Levels a buy button buys: 1, 10, 100, or -1 for as many as the funds allow. </summary>
+        public double m_buyCount = 1;
+        public double m_musicVolume = 1;
+        public double m_soundVolume = 1;
+        public double m_purchasedProfitBonus = 1;
+        public double m_purchasedTimeBonus = 1;
+        public double m_investors;
+        public double m_investorBonus;
+        public double m_adBonusMultiplier = 1;
+
+        public double Funds
+        {
+            get { return m_funds; }
+            set { m_funds = value; }
+        }
+
+        public double SessionEarnings
+        {
+            get { return m_sessionEarnings; }
+        }
+
+        /// <summary> Earnings since last week ended. </summary>
+        public double WeeklyEarnings
+        {
+            get { return m_lifetimeEarnings - m_lastWeekEndEarnings; }
+        }
+
+        public int StoreCurrency
+        {
+            get { return m_storeCurrency; }
+            set { m_storeCurrency = value; }
+        }
+
+        public double PurchasedTimeBonus
+        {
+            get { return m_purchasedTimeBonus; }
+            set { m_purchasedTimeBonus = value; }
+        }
+
+        public double Investors
+        {
+            get { return m_investors; }
+            set { m_investors = value; }
+        }
+
+        public double InvestorBonus
+        {
+            get { return m_investorBonus; }
+            set { m_investorBonus = value; }
+        }
+
+        /// <summary> Pays what a mine earned into funds and every earnings total. </summary>
+        public void Earn(double amount)
+        {
+            m_funds += amount;
+            m_sessionEarnings += amount;
+            m_lifetimeEarnings += amount;
+            m_sessionEarningsSci.opAdd(new Scienmetic(amount));
+            m_lifetimeEarningsSci.opAdd(new Scienmetic(amount));
+        }
+
+        public static double TotalProfitPerSec(State state)
+        {
+            double total = 0;
+            foreach (ProgressController.PCState mine in state.m_progressControllerState.Values)
+            {
+                total += mine.m_profitPerSec;
+            }
+            return total;
+        }
     }
 
     public static State s_gameState = new State();
+
+    /// <summary> Skips the offline earnings of the next restore (set around a cloud load). </summary>
+    public static bool DisableNextOfflnFundsCalc { get; set; }
+
+    protected static List<ProgressController> s_progressControllers = new List<ProgressController>();
+
+    public static AssetMineConfig GetMineConfigAsset()
+    {
+        return Resources.Load<AssetMineConfig>("MineConfig");
+    }
+
+    public static MineConfigModel GetMineConfig(string id)
+    {
+        return GetMineConfigAsset().AssetData.Find(config => config.m_id == id);
+    }
+
+    /// <summary> The codename in the mine's object name: "0" is "virtualCoin", "1" is "Panning". </summary>
+    public static string IdToCodenameMap(string id)
+    {
+        return GetMineConfig(id).m_codename;
+    }
+
+    public static List<ProgressController> GetProgressControllerList()
+    {
+        s_progressControllers.RemoveAll(controller => controller == null);
+        return s_progressControllers;
+    }
+
+    public static float GetProgressControllerMineLevel(string id)
+    {
+        ProgressController.PCState mine;
+        return s_gameState.m_progressControllerState.TryGetValue(id, out mine) ? (float)mine.m_numberOwned : 0f;
+    }
+
+    /// <summary> Refreshes the labels of mine id, or of every mine for "all". </summary>
+    public static void UpdateProgressControllerLabels(string id)
+    {
+        foreach (ProgressController controller in GetProgressControllerList())
+        {
+            if (id == "all" || controller.m_progressId == id)
+            {
+                controller.UpdateLabels();
+            }
+        }
+    }
+
+    /// <summary> Saves the game state now; force is taken for the callers that ask for an immediate save. </summary>
+    public static void SaveGame(bool force = false)
+    {
+        PersistenceController.Instance.SaveLocal();
+    }
 
     void Awake()
     {

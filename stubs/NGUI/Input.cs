@@ -10,6 +10,7 @@ public class UIInput : MonoBehaviour
         NewLine
     }
 
+    public string value { get; set; } = "";
     public int characterLimit = 0;
     public OnReturnKey onReturnKey = OnReturnKey.Default;
 }

@@ -21,12 +21,14 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
         internal static readonly Stopwatch s_clock = Stopwatch.StartNew();
         static double s_lastFrame = -1;
+        static int s_building;
 
         /// <summary> The frame rate Run aims at. </summary>
         public static float targetFrameTime = 1f / 60f;
 
         public static void RunFrame()
         {
+            UnityEngine.SceneManagement.SceneManager.LoadPending();
             double now = s_clock.Elapsed.TotalSeconds;
             Time.BeginFrame(s_lastFrame < 0 ? 0f : (float)Math.Min(now - s_lastFrame, Time.kMaximumDeltaTime));
             s_lastFrame = now;
@@ -90,6 +92,60 @@ namespace UnityEngine
             while (s_clock.Elapsed.TotalSeconds < end);
         }
 
+        /// <summary> The root objects of every loaded scene, those kept across loads with them. </summary>
+        public static GameObject[] RootObjects()
+        {
+            return s_objects.FindAll(go => go.transform.parent == null).ToArray();
+        }
+
+        /// <summary> Sends OnApplicationQuit to every live script, as the engine does when the player quits. </summary>
+        public static void Quit()
+        {
+            Broadcast("OnApplicationQuit", null);
+        }
+
+        /// <summary> Builds objects as a scene or prefab loads: their scripts wake once the build is complete. </summary>
+        internal static T Build<T>(Func<T> build)
+        {
+            s_building++;
+            try
+            {
+                return build();
+            }
+            finally
+            {
+                if (--s_building == 0)
+                {
+                    foreach (var go in s_objects.ToArray())
+                    {
+                        if (go.transform.parent == null)
+                        {
+                            RefreshTree(go);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary> The message to every live script, with the argument where its method takes one. </summary>
+        internal static void Broadcast(string message, object arg)
+        {
+            foreach (var b in s_behaviours.ToArray())
+            {
+                if (IsLive(b))
+                {
+                    if (FindMethod(b.GetType(), message, 1) != null)
+                    {
+                        Send(b, message, arg);
+                    }
+                    else
+                    {
+                        Send(b, message);
+                    }
+                }
+            }
+        }
+
         /// <summary> Destroys every object at once and starts game time again. </summary>
         public static void Reset()
         {
@@ -104,6 +160,7 @@ namespace UnityEngine
             s_behaviours.Clear();
             s_pendingDestroy.Clear();
             s_lastFrame = -1;
+            UnityEngine.SceneManagement.SceneManager.s_active = "";
             Time.Reset();
         }
 
@@ -179,7 +236,7 @@ namespace UnityEngine
         /// <summary> Awake when the object is first active; OnEnable/OnDisable when the script's state changes. </summary>
         internal static void Refresh(MonoBehaviour b)
         {
-            if (b.m_destroyed)
+            if (b.m_destroyed || s_building > 0)
             {
                 return;
             }

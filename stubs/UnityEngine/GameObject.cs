@@ -9,6 +9,8 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
         internal bool m_dontDestroyOnLoad;
+        internal readonly string m_scene = UnityEngine.SceneManagement.SceneManager.s_active;
+        internal System.Func<GameObject> m_prefab;
         readonly Transform m_transform;
 
         public GameObject(string name)
@@ -16,6 +18,16 @@ namespace UnityEngine
             this.name = name;
             m_transform = (Transform)Attach(new Transform());
             EngineLoop.s_objects.Add(this);
+        }
+
+        /// <summary> The handle of a registered prefab: never live itself. </summary>
+        internal static GameObject Prefab(string name, System.Func<GameObject> build)
+        {
+            var go = new GameObject(name);
+            EngineLoop.s_objects.Remove(go);
+            go.m_activeSelf = false;
+            go.m_prefab = build;
+            return go;
         }
 
         public Transform transform
@@ -82,6 +94,11 @@ namespace UnityEngine
                 }
             }
             return default(T);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return m_components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

@@ -88,6 +88,12 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
+            if (source != null && source.m_prefab != null)
+            {
+                GameObject built = EngineLoop.Build(source.m_prefab);
+                built.name = source.name + "(Clone)";
+                return built;
+            }
             if (source == null)
             {
                 Object copy = (Object)original.MemberwiseClone();

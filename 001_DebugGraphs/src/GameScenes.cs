@@ -1,0 +1,121 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The game's scenes and prefabs, registered with the engine: "Load" (the loading panel), "Game" (the NGUI root
+/// with the main screen, the mines and the popups) and "CoreServices" (the Locator and the services). Each object
+/// has the children and components that the scripts look up or bind.
+/// </summary>
+public static class GameScenes
+{
+    public static void Register()
+    {
+        SceneManager.RegisterScene("Load", BuildLoad);
+        SceneManager.RegisterScene("Game", BuildGame);
+        Resources.RegisterPrefab("CoreServices", BuildCoreServices);
+    }
+
+    private static GameObject Node(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+            go.layer = parent.layer;
+        }
+        return go;
+    }
+
+    private static UILabel Label(GameObject parent, string name, string text = "")
+    {
+        UILabel label = Node(parent, name).AddComponent<UILabel>();
+        label.text = text;
+        return label;
+    }
+
+    private static GameObject Button(GameObject parent, string name, string caption = null)
+    {
+        GameObject go = Node(parent, name);
+        go.AddComponent<UISprite>();
+        go.AddComponent<UIButton>();
+        if (caption != null)
+        {
+            Label(go, "Label", caption);
+        }
+        return go;
+    }
+
+    private static GameObject BuildCoreServices()
+    {
+        var services = new GameObject("CoreServices");
+        Locator locator = services.AddComponent<Locator>();
+        services.AddComponent<GameUtils.Scheduler>();
+        locator.Register(services.AddComponent<PersistenceController>());
+        locator.Register(services.AddComponent<SoundController>());
+        return services;
+    }
+
+    private static void BuildLoad()
+    {
+        CheckForCoreServices.LoadServices();
+        var load = new GameObject("Load");
+        load.AddComponent<UIPanel>();
+        Label(load, "Label Loading", "Loading...");
+        load.AddComponent<LoadController>();
+    }
+
+    private static void BuildGame()
+    {
+        CheckForCoreServices.LoadServices();
+        GameObject root = Node(null, "UI Root");
+        GameObject main = Node(root, "MainScreen");
+        GameObject funds = Node(main, "Funds");
+        funds.AddComponent<UIPanel>();
+        Label(funds, "Label Funds");
+        Label(funds, "Label Funds Denomination");
+        funds.AddComponent<CurrencyDisplay>();
+        GameObject gold = Node(main, "StoreCurrency");
+        Label(gold, "StoreCurrency Value Label");
+        gold.AddComponent<StoreCurrencyDisplay>();
+        foreach (MineConfigModel config in ProgressGameBase.GetMineConfigAsset().AssetData)
+        {
+            BuildMine(main, config);
+        }
+        BuildWelcomeBack(root);
+    }
+
+    private static void BuildMine(GameObject main, MineConfigModel config)
+    {
+        GameObject mine = Node(main, "prefab_Asset_Container_" + config.m_codename);
+        Label(mine, "Label Title");
+        Label(mine, "Label Level");
+        Label(mine, "Label Profit");
+        Label(mine, "Label Time");
+        GameObject workPanel = Node(mine, "Panel Work Button");
+        workPanel.AddComponent<UIPanel>();
+        GameObject work = Node(workPanel, "Button Work");
+        work.AddComponent<UISprite>();
+        Button(work, "Sprite Work");
+        GameObject buyPanel = Node(mine, "Foreground Buy");
+        buyPanel.AddComponent<UIPanel>();
+        GameObject buy = Button(buyPanel, "Button_BuyProgressLevel");
+        Label(buy, "Label Buy", "Buy");
+        Label(buy, "Label Number To Buy");
+        Label(buy, "Label Cost");
+        Label(buy, "Label Denomination");
+        mine.AddComponent<ProgressController>().m_progressId = config.m_id;
+    }
+
+    private static void BuildWelcomeBack(GameObject root)
+    {
+        GameObject popup = Node(root, "popup_WelcomeBack");
+        popup.AddComponent<UIPanel>();
+        Label(popup, "Label Title", "Welcome back! While you were away for");
+        Label(popup, "Label Away Time");
+        Label(popup, "Label Earned", "your mines earned");
+        Counter earnings = Label(popup, "Label Earnings Value").gameObject.AddComponent<Counter>();
+        earnings.m_countType = Counter.CountType.FractionalNumbers;
+        Button(popup, "Button Collect", "Collect");
+        popup.AddComponent<WelcomBackController>();
+    }
+}

@@ -1,0 +1,249 @@
+using System;
+using GameUtils;
+using UnityEngine;
+
+/// <summary>
+/// One mine on the main screen. "Sprite Work" starts a work cycle that pays the mine's profit when it completes
+/// (and starts again by itself once a manager is hired); "Button_BuyProgressLevel" buys levels. Time is taken
+/// from the clock, so a cycle goes on while the mine is hidden.
+/// </summary>
+public class ProgressController : ProgressGameBase
+{
+    /// <summary> The saved state of one mine, and the rules of its levels and work cycles. </summary>
+    [Serializable]
+    public class PCState
+    {
+        public string m_progressId;
+        public double m_numberOwned;
+        public bool m_running;
+        public bool m_autoRestart;
+        public double m_secondsToComplete;
+        public double m_profitBonus = 1.0;
+        public double m_timeBonus = 1.0;
+        public double m_profitPerSec;
+        [NonSerialized]
+        public MineConfigModel m_config;
+        private ProgressGameBase.State m_state;
+
+        public void SetProgressId(string id)
+        {
+            m_progressId = id;
+        }
+
+        public void SetConfig(MineConfigModel config, ref ProgressGameBase.State state)
+        {
+            m_config = config;
+            m_state = state;
+            UpdateProfitPerSec();
+        }
+
+        public double CycleSeconds()
+        {
+            return m_config.m_seconds / (m_timeBonus * m_state.PurchasedTimeBonus);
+        }
+
+        /// <summary> Profit per cycle is the product of these, in this order; profitPerSec is that over the cycle. </summary>
+        public void GetProfitComponents(ref double mineCount, ref double baseProfit, ref double profitBonus, ref double unlockProfitBonus, ref double upgradeProfitBonus, ref double purchasedProfitBonus, ref double claimCount, ref double claimBonus, ref double profitPerSec, ref double adBonus)
+        {
+            mineCount = m_numberOwned;
+            baseProfit = m_config.m_profit;
+            profitBonus = m_profitBonus;
+            unlockProfitBonus = 1.0;
+            upgradeProfitBonus = 1.0;
+            purchasedProfitBonus = m_state.m_purchasedProfitBonus;
+            claimCount = m_state.Investors;
+            claimBonus = m_state.InvestorBonus;
+            adBonus = m_state.m_adBonusMultiplier;
+            profitPerSec = mineCount * baseProfit * profitBonus * unlockProfitBonus * upgradeProfitBonus * purchasedProfitBonus
+                * (1.0 + claimCount * claimBonus) * adBonus / CycleSeconds();
+        }
+
+        public double ProfitPerCycle()
+        {
+            UpdateProfitPerSec();
+            return m_profitPerSec * CycleSeconds();
+        }
+
+        public void UpdateProfitPerSec()
+        {
+            double a = 0, b = 0, c = 0, d = 0, e = 0, f = 0, g = 0, h = 0, i = 0;
+            GetProfitComponents(ref a, ref b, ref c, ref d, ref e, ref f, ref g, ref h, ref m_profitPerSec, ref i);
+        }
+
+        /// <summary> What the next count levels cost together. </summary>
+        public double Cost(double count)
+        {
+            double growth = m_config.m_costGrowth;
+            return m_config.m_costBase * Math.Pow(growth, m_numberOwned) * (Math.Pow(growth, count) - 1) / (growth - 1);
+        }
+
+        /// <summary> How many levels the funds buy at once. </summary>
+        public double MaxAffordable()
+        {
+            double growth = m_config.m_costGrowth;
+            double first = m_config.m_costBase * Math.Pow(growth, m_numberOwned);
+            return Math.Max(0, Math.Floor(Math.Log(m_state.Funds * (growth - 1) / first + 1) / Math.Log(growth) + 1e-9));
+        }
+
+        /// <summary> The levels a buy gets now at buyOption (below 0: the current option; an option of -1: all the funds allow), 0 when unaffordable. </summary>
+        public double GetBuyCount(float buyOption)
+        {
+            double option = buyOption < 0 ? m_state.m_buyCount : buyOption;
+            double count = option < 0 ? MaxAffordable() : option;
+            return count > 0 && m_state.Funds >= Cost(count) ? count : 0;
+        }
+
+        public void Buy(double count)
+        {
+            m_state.Funds -= Cost(count);
+            m_numberOwned += count;
+            UpdateProfitPerSec();
+        }
+
+        public void StartWork()
+        {
+            if (m_numberOwned > 0 && !m_running)
+            {
+                m_running = true;
+                m_secondsToComplete = CycleSeconds();
+            }
+        }
+
+        /// <summary> Runs the mine for that many seconds and pays what its completed cycles earned; returns it. </summary>
+        public double Advance(double seconds)
+        {
+            if (m_autoRestart)
+            {
+                StartWork();
+            }
+            if (!m_running || seconds < m_secondsToComplete)
+            {
+                m_secondsToComplete -= m_running ? seconds : 0;
+                return 0;
+            }
+            seconds -= m_secondsToComplete;
+            double cycles = 1, cycle = CycleSeconds();
+            if (m_autoRestart)
+            {
+                cycles += Math.Floor(seconds / cycle);
+                m_secondsToComplete = cycle - seconds % cycle;
+            }
+            else
+            {
+                m_running = false;
+                m_secondsToComplete = 0;
+            }
+            double earned = cycles * ProfitPerCycle();
+            m_state.Earn(earned);
+            return earned;
+        }
+
+        /// <summary> How far the current work cycle is, 0 to 1. </summary>
+        public double TotalProgress()
+        {
+            return m_running ? 1.0 - m_secondsToComplete / CycleSeconds() : 0.0;
+        }
+    }
+
+    public string m_progressId = "0";
+
+    private UILabel m_titleLabel;
+    private UILabel m_levelLabel;
+    private UILabel m_profitLabel;
+    private UILabel m_timeLabel;
+    private UILabel m_costLabel;
+    private UILabel m_denominationLabel;
+    private UILabel m_numberToBuyLabel;
+    private DateTime m_lastTick;
+
+    protected override void OnLink()
+    {
+        base.OnLink();
+        m_titleLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Title");
+        m_levelLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Level");
+        m_profitLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Profit");
+        m_timeLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Time");
+        m_costLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Cost");
+        m_denominationLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Denomination");
+        m_numberToBuyLabel = JALDALIXUtil.FindGameObject<UILabel>(gameObject, "Label Number To Buy");
+        JALDALIXUtil.FindGameObject<UIButton>(gameObject, "Sprite Work").onClick.Add(new EventDelegate(this, "OnWork"));
+        JALDALIXUtil.FindGameObject<UIButton>(gameObject, "Button_BuyProgressLevel").onClick.Add(new EventDelegate(this, "OnBuyLevelUp"));
+        if (!s_progressControllers.Contains(this))
+        {
+            s_progressControllers.Add(this);
+        }
+    }
+
+    /// <summary> Creates the mine's state when the save has none (mine "0" comes with one level). </summary>
+    public override void ChildStart()
+    {
+        PCState mine;
+        if (!s_gameState.m_progressControllerState.TryGetValue(m_progressId, out mine))
+        {
+            mine = new PCState();
+            mine.SetProgressId(m_progressId);
+            mine.m_numberOwned = m_progressId == "0" ? 1 : 0;
+            s_gameState.m_progressControllerState.Add(m_progressId, mine);
+        }
+        mine.SetConfig(GetMineConfig(m_progressId), ref s_gameState);
+        m_lastTick = DateTime.UtcNow;
+        UpdateLabels();
+    }
+
+    private PCState Mine()
+    {
+        PCState mine;
+        if (!s_gameState.m_progressControllerState.TryGetValue(m_progressId, out mine) || mine.m_config == null)
+        {
+            ChildStart();
+            mine = s_gameState.m_progressControllerState[m_progressId];
+        }
+        return mine;
+    }
+
+    public override void ChildUpdate()
+    {
+        DateTime now = DateTime.UtcNow;
+        Mine().Advance((now - m_lastTick).TotalSeconds);
+        m_lastTick = now;
+        UpdateLabels();
+    }
+
+    public void OnWork()
+    {
+        Mine().StartWork();
+        UpdateLabels();
+    }
+
+    /// <summary> Buys as many levels as the buy option gives, when the funds allow. </summary>
+    public void OnBuyLevelUp()
+    {
+        PCState mine = Mine();
+        double count = mine.GetBuyCount(-1.0f);
+        if (count > 0)
+        {
+            mine.Buy(count);
+        }
+        UpdateLabels();
+    }
+
+    public void UpdateLabels()
+    {
+        PCState mine = Mine();
+        double profit = mine.ProfitPerCycle();
+        double toBuy = s_gameState.m_buyCount > 0 ? s_gameState.m_buyCount : Math.Max(1, mine.MaxAffordable());
+        double cost = mine.Cost(toBuy);
+        m_titleLabel.text = mine.m_config.m_title;
+        m_levelLabel.text = string.Format("{0:N0}", mine.m_numberOwned);
+        m_profitLabel.text = (Currency.FormatCurrency(profit) + " " + Currency.GetDenomination(profit)).TrimEnd();
+        m_timeLabel.text = TimeSpan.FromSeconds(Math.Ceiling(mine.m_running ? mine.m_secondsToComplete : mine.CycleSeconds())).ToString();
+        m_costLabel.text = Currency.FormatCurrency(cost);
+        m_denominationLabel.text = Currency.GetDenomination(cost);
+        m_numberToBuyLabel.text = "x" + toBuy;
+    }
+
+    void OnDestroy()
+    {
+        s_progressControllers.Remove(this);
+    }
+}
