@@ -13,6 +13,7 @@ public static class GameScenes
         SceneManager.RegisterScene("Load", BuildLoad);
         SceneManager.RegisterScene("Game", BuildGame);
         Resources.RegisterPrefab("CoreServices", BuildCoreServices);
+        Resources.RegisterPrefab("prefab_UnlockItem", BuildUnlockItem);
     }
 
     private static GameObject Node(GameObject parent, string name)
@@ -45,6 +46,28 @@ public static class GameScenes
         return go;
     }
 
+    /// <summary> A popup beside the main screen, hidden, with its Animator and the back button that closes it. </summary>
+    private static T Popup<T>(GameObject root, string name, string backButton) where T : ProgressGamePopupBase
+    {
+        GameObject go = Node(root, name);
+        go.AddComponent<UIPanel>();
+        go.AddComponent<Animator>();
+        T popup = go.AddComponent<T>();
+        Button(go, backButton, "Back").GetComponent<UIButton>().onClick.Add(new EventDelegate(popup, "DeactivateGameObject"));
+        go.SetActive(false);
+        return popup;
+    }
+
+    private static GameObject BuildUnlockItem()
+    {
+        var item = new GameObject("prefab_UnlockItem");
+        item.AddComponent<UIWidget>();
+        Label(item, "Label Upgrade Title");
+        Label(item, "Label Upgrade Description");
+        Label(item, "Label Upgrade Cost");
+        return item;
+    }
+
     private static GameObject BuildCoreServices()
     {
         var services = new GameObject("CoreServices");
@@ -69,6 +92,7 @@ public static class GameScenes
         CheckForCoreServices.LoadServices();
         GameObject root = Node(null, "UI Root");
         GameObject main = Node(root, "MainScreen");
+        main.AddComponent<MainMenuController>();
         GameObject funds = Node(main, "Funds");
         funds.AddComponent<UIPanel>();
         Label(funds, "Label Funds");
@@ -82,6 +106,45 @@ public static class GameScenes
             BuildMine(main, config);
         }
         BuildWelcomeBack(root);
+        BuildUnlocks(root, main);
+    }
+
+    private static void BuildUnlocks(GameObject root, GameObject main)
+    {
+        var unlocks = new System.Collections.Generic.List<AssetUnlock>();
+        UnlocksController bonuses = Popup<UnlocksController>(root, "popup_Bonuses", "Button Bonuses Back");
+        foreach (MineConfigModel config in ProgressGameBase.GetMineConfigAsset().AssetData)
+        {
+            unlocks.Add(ProgressGameBase.GetUnlockAsset(config.m_id));
+            GameObject item = Node(bonuses.gameObject, "prefab_Asset_Container_" + config.m_codename);
+            Label(item, "Label Upgrade Title", config.m_title);
+            Label(item, "Label Upgrade Amount");
+            Label(item, "Label UpgradeAmount");
+            Label(item, "Label NextUnlock");
+            Node(item, "Fill").AddComponent<UISprite>();
+        }
+        bonuses.m_unlockData = unlocks;
+        Label(bonuses.gameObject, "Label Total Bonuses Value");
+        GameObject full = Node(bonuses.gameObject, "Full Unlocks");
+        Node(full, "Table").AddComponent<UITable>();
+        full.AddComponent<FullUnlocksController>().m_unlockData = unlocks;
+        Button(main, "Button Bonuses", "Bonuses");
+        SideButtonHookup.LinkButton<UnlocksController>(root, main, "Button Bonuses");
+
+        GameObject reward = Node(root, "UnlockReward");
+        reward.AddComponent<UIPanel>();
+        TweenAlpha fade = reward.AddComponent<TweenAlpha>();
+        fade.from = 0f;
+        fade.duration = 0.3f;
+        fade.enabled = false;
+        Label(reward, "Label Mine Title", "Unlocked!");
+        TweenScale grow = Label(reward, "Label Value").gameObject.AddComponent<TweenScale>();
+        grow.from = Vector3.one * 0.1f;
+        grow.duration = 0.6f;
+        grow.enabled = false;
+        Node(reward, "Particles").AddComponent<ParticleSystem>();
+        reward.AddComponent<UnlockRewardDisplay>();
+        reward.SetActive(false);
     }
 
     private static void BuildMine(GameObject main, MineConfigModel config)

@@ -81,7 +81,7 @@ public class PersistenceController : MonoBehaviour
         m_offlineEarnings = 0;
         foreach (ProgressController.PCState mine in state.m_progressControllerState.Values)
         {
-            mine.SetConfig(ProgressGameBase.GetMineConfig(mine.m_progressId), ref state);
+            ProgressGameBase.SetupMine(mine);
             if (!ProgressGameBase.DisableNextOfflnFundsCalc)
             {
                 m_offlineEarnings += mine.Advance(m_secondsAway);

@@ -9,7 +9,15 @@ using UnityEngine;
 /// </summary>
 public class ProgressController : ProgressGameBase
 {
-    /// <summary> The saved state of one mine, and the rules of its levels and work cycles. </summary>
+    /// <summary> An unlock reward waiting to be shown by UnlockRewardDisplay; m_type 0 is speed, 1 profit, other duo. </summary>
+    public class UnlockDisplayData
+    {
+        public double m_multiplier;
+        public int m_type;
+        public UnlockRewardDisplay.OnFinished m_onFinished;
+    }
+
+    /// <summary> The saved state of one mine, and the rules of its levels, unlocks and work cycles. </summary>
     [Serializable]
     public class PCState
     {
@@ -24,6 +32,7 @@ public class ProgressController : ProgressGameBase
         [NonSerialized]
         public MineConfigModel m_config;
         private ProgressGameBase.State m_state;
+        private AssetUnlock m_unlocks;
 
         public void SetProgressId(string id)
         {
@@ -34,6 +43,42 @@ public class ProgressController : ProgressGameBase
         {
             m_config = config;
             m_state = state;
+            UpdateProfitPerSec();
+        }
+
+        public void SetUnlockData(AssetUnlock unlockData)
+        {
+            m_unlocks = unlockData;
+        }
+
+        /// <summary> The product of the bonuses of the unlock steps earned, this mine's and all mines'. </summary>
+        private double UnlockBonus()
+        {
+            return EarnedBonus(m_unlocks, m_progressId) * EarnedBonus(GetUnlockAllAsset(), "all");
+        }
+
+        private double EarnedBonus(AssetUnlock unlocks, string id)
+        {
+            int earned;
+            m_state.m_lastUnlockPerID.TryGetValue(id, out earned);
+            double bonus = 1.0;
+            for (int i = 0; i < earned && unlocks != null && i < unlocks.AssetData.Count; i++)
+            {
+                bonus *= unlocks.AssetData[i].m_bonusMult;
+            }
+            return bonus;
+        }
+
+        /// <summary> Earns each unlock step whose level the mine has reached, once, and queues it to be shown. </summary>
+        private void CheckUnlocks()
+        {
+            int earned;
+            m_state.m_lastUnlockPerID.TryGetValue(m_progressId, out earned);
+            while (m_unlocks != null && earned < m_unlocks.AssetData.Count && m_numberOwned >= m_unlocks.AssetData[earned].m_level)
+            {
+                s_pendingUnlocks.Enqueue(new UnlockDisplayData { m_multiplier = m_unlocks.AssetData[earned].m_bonusMult, m_type = 1 });
+                m_state.m_lastUnlockPerID[m_progressId] = ++earned;
+            }
             UpdateProfitPerSec();
         }
 
@@ -48,7 +93,7 @@ public class ProgressController : ProgressGameBase
             mineCount = m_numberOwned;
             baseProfit = m_config.m_profit;
             profitBonus = m_profitBonus;
-            unlockProfitBonus = 1.0;
+            unlockProfitBonus = UnlockBonus();
             upgradeProfitBonus = 1.0;
             purchasedProfitBonus = m_state.m_purchasedProfitBonus;
             claimCount = m_state.Investors;
@@ -97,7 +142,7 @@ public class ProgressController : ProgressGameBase
         {
             m_state.Funds -= Cost(count);
             m_numberOwned += count;
-            UpdateProfitPerSec();
+            CheckUnlocks();
         }
 
         public void StartWork()
@@ -185,7 +230,7 @@ public class ProgressController : ProgressGameBase
             mine.m_numberOwned = m_progressId == "0" ? 1 : 0;
             s_gameState.m_progressControllerState.Add(m_progressId, mine);
         }
-        mine.SetConfig(GetMineConfig(m_progressId), ref s_gameState);
+        SetupMine(mine);
         m_lastTick = DateTime.UtcNow;
         UpdateLabels();
     }
@@ -223,6 +268,7 @@ public class ProgressController : ProgressGameBase
         if (count > 0)
         {
             mine.Buy(count);
+            SignleBonusDisplayCheck();
         }
         UpdateLabels();
     }

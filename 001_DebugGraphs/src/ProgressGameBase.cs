@@ -24,6 +24,8 @@ public class ProgressGameBase : MonoBehaviour
         public double m_lastWeekEndEarnings;
         public int m_storeCurrency;
         public Dictionary<string, ProgressController.PCState> m_progressControllerState = new Dictionary<string, ProgressController.PCState>();
+        /// <summary> Mine id ("all" for all mines) to the number of its unlock steps earned. </summary>
+        public Dictionary<string, int> m_lastUnlockPerID = new Dictionary<string, int>();
         /// <summary> Levels a buy button buys: 1, 10, 100, or -1 for as many as the funds allow. </summary>
         public double m_buyCount = 1;
         public double m_musicVolume = 1;
@@ -85,6 +87,25 @@ public class ProgressGameBase : MonoBehaviour
             m_lifetimeEarningsSci.opAdd(new Scienmetic(amount));
         }
 
+        /// <summary> Earns the next all-mines unlock step once every mine has reached its level; true while a reward waits to be shown. </summary>
+        public bool CheckForAllUnlock()
+        {
+            List<UnlockModel> steps = GetUnlockAllAsset().AssetData;
+            int earned;
+            m_lastUnlockPerID.TryGetValue("all", out earned);
+            if (earned < steps.Count && GetMineConfigAsset().AssetData.TrueForAll(config =>
+                m_progressControllerState.ContainsKey(config.m_id) && m_progressControllerState[config.m_id].m_numberOwned >= steps[earned].m_level))
+            {
+                m_lastUnlockPerID["all"] = earned + 1;
+                s_pendingUnlocks.Enqueue(new ProgressController.UnlockDisplayData { m_multiplier = steps[earned].m_bonusMult, m_type = 1 });
+                foreach (ProgressController.PCState mine in m_progressControllerState.Values)
+                {
+                    mine.UpdateProfitPerSec();
+                }
+            }
+            return s_pendingUnlocks.Count > 0;
+        }
+
         public static double TotalProfitPerSec(State state)
         {
             double total = 0;
@@ -103,6 +124,9 @@ public class ProgressGameBase : MonoBehaviour
 
     protected static List<ProgressController> s_progressControllers = new List<ProgressController>();
 
+    /// <summary> Unlock rewards earned and not yet shown. </summary>
+    protected static Queue<ProgressController.UnlockDisplayData> s_pendingUnlocks = new Queue<ProgressController.UnlockDisplayData>();
+
     public static AssetMineConfig GetMineConfigAsset()
     {
         return Resources.Load<AssetMineConfig>("MineConfig");
@@ -111,6 +135,34 @@ public class ProgressGameBase : MonoBehaviour
     public static MineConfigModel GetMineConfig(string id)
     {
         return GetMineConfigAsset().AssetData.Find(config => config.m_id == id);
+    }
+
+    public static AssetUnlock GetUnlockAsset(string id)
+    {
+        return Resources.Load<AssetUnlock>("Unlock_" + id);
+    }
+
+    public static AssetUnlock GetUnlockAllAsset()
+    {
+        return GetUnlockAsset("all");
+    }
+
+    /// <summary> Gives a mine's state its configuration and unlock steps, and the game state it reads. </summary>
+    public static void SetupMine(ProgressController.PCState mine)
+    {
+        mine.SetUnlockData(GetUnlockAsset(mine.m_progressId));
+        mine.SetConfig(GetMineConfig(mine.m_progressId), ref s_gameState);
+    }
+
+    /// <summary> Shows the next unlock reward waiting, unless one is on screen. </summary>
+    public static void SignleBonusDisplayCheck()
+    {
+        GameObject root = TypeExtensions.GetNGUIRoot();
+        UnlockRewardDisplay display = root != null ? root.GetComponentInChildren<UnlockRewardDisplay>(true) : null;
+        if (s_pendingUnlocks.Count > 0 && display != null && !display.gameObject.activeSelf)
+        {
+            display.DisplayUnlock(s_pendingUnlocks.Dequeue());
+        }
     }
 
     /// <summary> The codename in the mine's object name: "0" is "virtualCoin", "1" is "Panning". </summary>

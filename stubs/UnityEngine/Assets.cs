@@ -130,6 +130,23 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get; set; }
     }
 
+    /// <summary> Draws nothing: alive for its duration after Play. </summary>
+    public class ParticleSystem : Component
+    {
+        const float kDuration = 1f;
+        float m_stopTime = float.MinValue;
+
+        public void Play(bool withChildren = true)
+        {
+            m_stopTime = Time.time + kDuration;
+        }
+
+        public bool IsAlive()
+        {
+            return Time.time < m_stopTime;
+        }
+    }
+
     public class Renderer : Component
     {
     }
