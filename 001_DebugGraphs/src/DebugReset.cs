@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameUtils;
-using GameUtilities;
 
 public class DebugReset : ProgressGameBase
 {
@@ -20,7 +19,7 @@ public class DebugReset : ProgressGameBase
         Scienmetic held = s_gameState.GetInvestorsSci();
 
         Locator.Instance.Locate<InvestorsController>().OnClick_OnClaimInvestors();
-        Scienmetic.Max(held, s_gameState.GetInvestorsSci(), out held);
+        Scienmetic.Max(held, s_gameState.GetInvestorsSci(), ref held);
         s_gameState.SetInvestors(held);
     }
 }

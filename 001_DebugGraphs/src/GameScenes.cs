@@ -107,6 +107,21 @@ public static class GameScenes
         }
         BuildWelcomeBack(root);
         BuildUnlocks(root, main);
+        BuildClaimJumpers(root, main);
+    }
+
+    private static void BuildClaimJumpers(GameObject root, GameObject main)
+    {
+        InvestorsController claims = Popup<InvestorsController>(root, "popup_claimjumpers", "Button Claim Jumpers Back");
+        GameObject popup = claims.gameObject;
+        Label(popup, "Label Title", "Claim Jumpers");
+        Node(popup, "Progress Bar Claims").AddComponent<UISlider>();
+        Label(popup, "Label Progress Claims Value");
+        Button(popup, "Button Jump Claims", "Claim");
+        Button(popup, "Button Claim No Reset", "Claim without reset").GetComponent<UIButton>().onClick.Add(new EventDelegate(claims, "OnBuyNoReset"));
+        Button(popup, "Button Debug Reset", "Debug reset").AddComponent<DebugReset>();
+        Button(main, "Button Claim Jumpers", "Claim Jumpers");
+        SideButtonHookup.LinkButton<InvestorsController>(root, main, "Button Claim Jumpers");
     }
 
     private static void BuildUnlocks(GameObject root, GameObject main)

@@ -90,9 +90,14 @@ public class PersistenceController : MonoBehaviour
         ProgressGameBase.DisableNextOfflnFundsCalc = false;
     }
 
+    /// <summary> A callback added once the state is restored (as by a popup opened later) runs at once as well. </summary>
     public void AddOnPostDeserializeCallback(Action callback)
     {
         m_onPostDeserialize.Add(callback);
+        if (m_restored)
+        {
+            callback();
+        }
     }
 
     /// <summary> A callback added once the state is restored runs at once as well. </summary>

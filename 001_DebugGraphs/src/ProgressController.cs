@@ -100,7 +100,7 @@ public class ProgressController : ProgressGameBase
             claimBonus = m_state.InvestorBonus;
             adBonus = m_state.m_adBonusMultiplier;
             profitPerSec = mineCount * baseProfit * profitBonus * unlockProfitBonus * upgradeProfitBonus * purchasedProfitBonus
-                * (1.0 + claimCount * claimBonus) * adBonus / CycleSeconds();
+                * Math.Max(1.0, claimCount * claimBonus) * adBonus / CycleSeconds();
         }
 
         public double ProfitPerCycle()
@@ -143,6 +143,15 @@ public class ProgressController : ProgressGameBase
             m_state.Funds -= Cost(count);
             m_numberOwned += count;
             CheckUnlocks();
+        }
+
+        /// <summary> Back to the start of the game: mine "0" with one level, the others with none, no manager, no bonuses. </summary>
+        public void ResetProgress()
+        {
+            m_numberOwned = m_progressId == "0" ? 1 : 0;
+            m_running = m_autoRestart = false;
+            m_secondsToComplete = 0;
+            m_profitBonus = m_timeBonus = 1.0;
         }
 
         public void StartWork()
@@ -219,7 +228,7 @@ public class ProgressController : ProgressGameBase
         }
     }
 
-    /// <summary> Creates the mine's state when the save has none (mine "0" comes with one level). </summary>
+    /// <summary> Creates the mine's state when the save has none. </summary>
     public override void ChildStart()
     {
         PCState mine;
@@ -227,7 +236,7 @@ public class ProgressController : ProgressGameBase
         {
             mine = new PCState();
             mine.SetProgressId(m_progressId);
-            mine.m_numberOwned = m_progressId == "0" ? 1 : 0;
+            mine.ResetProgress();
             s_gameState.m_progressControllerState.Add(m_progressId, mine);
         }
         SetupMine(mine);

@@ -32,8 +32,12 @@ public class ProgressGameBase : MonoBehaviour
         public double m_soundVolume = 1;
         public double m_purchasedProfitBonus = 1;
         public double m_purchasedTimeBonus = 1;
-        public double m_investors;
+        /// <summary> The investors owned. </summary>
+        public double m_investorsSci;
         public double m_investorBonus;
+        public double m_newInvestors;
+        public double m_resets;
+        public double m_investorsSpent;
         public double m_adBonusMultiplier = 1;
 
         public double Funds
@@ -67,8 +71,51 @@ public class ProgressGameBase : MonoBehaviour
 
         public double Investors
         {
-            get { return m_investors; }
-            set { m_investors = value; }
+            get { return m_investorsSci; }
+            set { m_investorsSci = value; }
+        }
+
+        /// <summary> The investors a claim would bring now. </summary>
+        public double NewInvestors
+        {
+            set { m_newInvestors = value; }
+        }
+
+        public Scienmetic GetInvestorsSci()
+        {
+            return new Scienmetic(m_investorsSci);
+        }
+
+        public void SetInvestors(Scienmetic investors)
+        {
+            m_investorsSci = investors.ToDecimal();
+        }
+
+        /// <summary>
+        /// The claimable investors join the owned ones and the session starts again; with a reset the mines, their
+        /// unlocks and the funds start again too.
+        /// </summary>
+        public void ClaimInvestors(bool doReset)
+        {
+            m_investorsSci += InvestorsController.NewInvestorsClaimable(this);
+            m_investorBonus = InvestorsController.CalculateBonusPerentage(this);
+            m_newInvestors = 0;
+            m_sessionEarnings = 0;
+            m_sessionEarningsSci = new Scienmetic();
+            if (doReset)
+            {
+                m_resets++;
+                m_funds = 0;
+                m_lastUnlockPerID.Clear();
+                foreach (ProgressController.PCState mine in m_progressControllerState.Values)
+                {
+                    mine.ResetProgress();
+                }
+            }
+            foreach (ProgressController.PCState mine in m_progressControllerState.Values)
+            {
+                mine.UpdateProfitPerSec();
+            }
         }
 
         public double InvestorBonus
@@ -135,6 +182,25 @@ public class ProgressGameBase : MonoBehaviour
     public static MineConfigModel GetMineConfig(string id)
     {
         return GetMineConfigAsset().AssetData.Find(config => config.m_id == id);
+    }
+
+    public static AssetInvestorFormula GetInvestorConfigAsset()
+    {
+        return Resources.Load<AssetInvestorFormula>("InvestorFormula");
+    }
+
+    /// <summary> The reset of a claim, through the scene: every script hears of it, and the mines relabel. </summary>
+    protected void DoClaimInvestors()
+    {
+        foreach (ProgressGameBase script in Resources.FindObjectsOfTypeAll<ProgressGameBase>())
+        {
+            script.OnClaimInvestors();
+        }
+        UpdateProgressControllerLabels("all");
+    }
+
+    protected virtual void OnClaimInvestors()
+    {
     }
 
     public static AssetUnlock GetUnlockAsset(string id)

@@ -55,6 +55,12 @@ namespace UnityEngine
             return loaded as T;
         }
 
+        /// <summary> The scripts of that type in every loaded object, inactive ones too. </summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return EngineLoop.s_behaviours.FindAll(b => b is T && !b.m_destroyed).ConvertAll(b => (T)(Object)b).ToArray();
+        }
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation();
