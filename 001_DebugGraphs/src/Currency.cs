@@ -36,13 +36,13 @@ public static class Currency
         return group < threshold ? 0 : group;
     }
 
-    /// <summary> The mantissa, with up to three decimals inside places digits. </summary>
+    /// <summary> The mantissa, with up to three decimals inside places digits; cents only under 1000. </summary>
     public static string Value(double value, bool isDollars = true, int places = 8, int threshold = 3)
     {
         int group = Group(value, threshold);
         double mantissa = value / Math.Pow(1000, group);
         int digits = Math.Abs(mantissa) < 1 ? 1 : (int)Math.Floor(Math.Log10(Math.Abs(mantissa))) + 1;
-        int decimals = group == 0 ? (mantissa == Math.Floor(mantissa) ? 0 : 2) : Math.Max(0, Math.Min(3, places - digits));
+        int decimals = group > 0 ? Math.Max(0, Math.Min(3, places - digits)) : Math.Abs(mantissa) < 1000 && mantissa != Math.Floor(mantissa) ? 2 : 0;
         string text = mantissa.ToString("#,0." + new string('0', decimals), CultureInfo.InvariantCulture).TrimEnd('.');
         return (isDollars ? "$" : "") + text;
     }

@@ -14,6 +14,7 @@ public static class GameScenes
         SceneManager.RegisterScene("Game", BuildGame);
         Resources.RegisterPrefab("CoreServices", BuildCoreServices);
         Resources.RegisterPrefab("prefab_UnlockItem", BuildUnlockItem);
+        Resources.RegisterPrefab("prefab_UpgradeItem", BuildUpgradeItem);
     }
 
     private static GameObject Node(GameObject parent, string name)
@@ -68,6 +69,29 @@ public static class GameScenes
         return item;
     }
 
+    private static GameObject BuildUpgradeItem()
+    {
+        var item = new GameObject("prefab_UpgradeItem");
+        item.AddComponent<UIWidget>();
+        Label(item, "Label Upgrade Title");
+        Label(item, "Label Upgrade Cost");
+        Label(item, "Label Upgrade Denomination");
+        Button(item, "Button Buy", "Buy");
+        item.AddComponent<UpgradeItem>();
+        return item;
+    }
+
+    /// <summary> A scroll view holding a grid, whose first child is the list's title. </summary>
+    private static UIGrid ScrollList(GameObject parent, string name, string title)
+    {
+        GameObject view = Node(parent, name);
+        view.AddComponent<UIPanel>();
+        view.AddComponent<UIScrollView>();
+        UIGrid grid = Node(view, "Grid").AddComponent<UIGrid>();
+        Label(Node(grid.gameObject, "Container"), "Label Title", title);
+        return grid;
+    }
+
     private static GameObject BuildCoreServices()
     {
         var services = new GameObject("CoreServices");
@@ -108,6 +132,36 @@ public static class GameScenes
         BuildWelcomeBack(root);
         BuildUnlocks(root, main);
         BuildClaimJumpers(root, main);
+        BuildUpgrades(root, main);
+    }
+
+    private static void BuildUpgrades(GameObject root, GameObject main)
+    {
+        UpgradesController upgrades = Popup<UpgradesController>(root, "popup_upgrades", "Button Upgrades Back");
+        GameObject popup = upgrades.gameObject;
+        Node(popup, "BG").AddComponent<UIDragScrollView>();
+        UIGrid cash = ScrollList(popup, "ScrollView Cash Upgrades", "Upgrades");
+        UIGrid investors = ScrollList(popup, "ScrollView Investor Upgrades", "Investor Upgrades");
+        GameObject buyAll = Button(popup, "Button Upgrade Buy", "Buy all");
+        Label(buyAll, "Label Upgrade Cost");
+        Label(buyAll, "Label Upgrade Denomination");
+        Button(popup, "Button Tab Cash", "Cash").GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate
+        {
+            upgrades.ChangeToList(false, investors);
+            upgrades.ChangeToList(true, cash);
+        }));
+        Button(popup, "Button Tab Investors", "Investors").GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate
+        {
+            upgrades.ChangeToList(false, cash);
+            upgrades.ChangeToList(true, investors);
+        }));
+        Button(main, "Button Upgrades", "Upgrades");
+        SideButtonHookup.LinkButton<UpgradesController>(root, main, "Button Upgrades");
+
+        ManagersController managers = Popup<ManagersController>(root, "popup_miners", "Button Miners Back");
+        ScrollList(managers.gameObject, "ScrollView Managers", "Managers");
+        Button(main, "Button Miners", "Managers");
+        SideButtonHookup.LinkButton<ManagersController>(root, main, "Button Miners");
     }
 
     private static void BuildClaimJumpers(GameObject root, GameObject main)

@@ -28,6 +28,8 @@ public class ProgressController : ProgressGameBase
         public double m_secondsToComplete;
         public double m_profitBonus = 1.0;
         public double m_timeBonus = 1.0;
+        /// <summary> What is left of the cost of a level after the cost upgrades. </summary>
+        public double m_costBonus = 1.0;
         public double m_profitPerSec;
         [NonSerialized]
         public MineConfigModel m_config;
@@ -119,14 +121,14 @@ public class ProgressController : ProgressGameBase
         public double Cost(double count)
         {
             double growth = m_config.m_costGrowth;
-            return m_config.m_costBase * Math.Pow(growth, m_numberOwned) * (Math.Pow(growth, count) - 1) / (growth - 1);
+            return m_costBonus * m_config.m_costBase * Math.Pow(growth, m_numberOwned) * (Math.Pow(growth, count) - 1) / (growth - 1);
         }
 
         /// <summary> How many levels the funds buy at once. </summary>
         public double MaxAffordable()
         {
             double growth = m_config.m_costGrowth;
-            double first = m_config.m_costBase * Math.Pow(growth, m_numberOwned);
+            double first = m_costBonus * m_config.m_costBase * Math.Pow(growth, m_numberOwned);
             return Math.Max(0, Math.Floor(Math.Log(m_state.Funds * (growth - 1) / first + 1) / Math.Log(growth) + 1e-9));
         }
 
@@ -151,7 +153,7 @@ public class ProgressController : ProgressGameBase
             m_numberOwned = m_progressId == "0" ? 1 : 0;
             m_running = m_autoRestart = false;
             m_secondsToComplete = 0;
-            m_profitBonus = m_timeBonus = 1.0;
+            m_profitBonus = m_timeBonus = m_costBonus = 1.0;
         }
 
         public void StartWork()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GameUtils;
 using UnityEngine;
 
@@ -10,6 +11,18 @@ using UnityEngine;
 /// </summary>
 public class ProgressGameBase : MonoBehaviour
 {
+    public enum UpgradeCurrency
+    {
+        Cash,
+        Investors
+    }
+
+    public enum UpgradeType
+    {
+        Upgrade,
+        EasyUpgrade
+    }
+
     /// <summary> The whole persistent game state: public fields, saved by the Binarizer and set by name by SetGameData. </summary>
     [Serializable]
     public class State
@@ -39,6 +52,33 @@ public class ProgressGameBase : MonoBehaviour
         public double m_resets;
         public double m_investorsSpent;
         public double m_adBonusMultiplier = 1;
+        /// <summary> The upgrades bought, as "type/unique id". </summary>
+        public List<string> m_upgradesUnlocked = new List<string>();
+        public bool m_easyUpgradesUnlocked = true;
+
+        public bool EasyUpgradesUnlocked
+        {
+            get { return m_easyUpgradesUnlocked; }
+        }
+
+        public bool GetIsUpgradeUnlocked(UpgradeModel.UpgradeModelType type, string uniqueId)
+        {
+            return m_upgradesUnlocked.Contains(type + "/" + uniqueId);
+        }
+
+        public void SetIsUpgradeUnlocked(UpgradeModel.UpgradeModelType type, string uniqueId, bool unlocked)
+        {
+            m_upgradesUnlocked.Remove(type + "/" + uniqueId);
+            if (unlocked)
+            {
+                m_upgradesUnlocked.Add(type + "/" + uniqueId);
+            }
+        }
+
+        public void ClearAllUpgrades()
+        {
+            m_upgradesUnlocked.Clear();
+        }
 
         public double Funds
         {
@@ -107,6 +147,7 @@ public class ProgressGameBase : MonoBehaviour
                 m_resets++;
                 m_funds = 0;
                 m_lastUnlockPerID.Clear();
+                ClearAllUpgrades();
                 foreach (ProgressController.PCState mine in m_progressControllerState.Values)
                 {
                     mine.ResetProgress();
@@ -166,6 +207,9 @@ public class ProgressGameBase : MonoBehaviour
 
     public static State s_gameState = new State();
 
+    /// <summary> What "buy all" would pay for the cash upgrades, as the upgrades popup last opened. </summary>
+    public static double s_lastUpgradeCost;
+
     /// <summary> Skips the offline earnings of the next restore (set around a cloud load). </summary>
     public static bool DisableNextOfflnFundsCalc { get; set; }
 
@@ -182,6 +226,105 @@ public class ProgressGameBase : MonoBehaviour
     public static MineConfigModel GetMineConfig(string id)
     {
         return GetMineConfigAsset().AssetData.Find(config => config.m_id == id);
+    }
+
+    public static AssetUpgrades GetUpgradesAsset()
+    {
+        return Resources.Load<AssetUpgrades>("Upgrades");
+    }
+
+    public static AssetUpgrades GetManagerAsset()
+    {
+        return Resources.Load<AssetUpgrades>("Managers");
+    }
+
+    public static AssetUpgrades GetInvestorAsset()
+    {
+        return Resources.Load<AssetUpgrades>("InvestorUpgrades");
+    }
+
+    private static IEnumerable<ProgressController.PCState> Mines(string id)
+    {
+        return s_gameState.m_progressControllerState.Values.Where(mine => id == "all" || mine.m_progressId == id).ToList();
+    }
+
+    /// <summary> Multiplies the profit of mine id (every mine for "all"). </summary>
+    public static void ApplyProgressControllerProfitBonus(string id, double bonus)
+    {
+        foreach (ProgressController.PCState mine in Mines(id))
+        {
+            mine.m_profitBonus *= bonus;
+            mine.UpdateProfitPerSec();
+        }
+    }
+
+    /// <summary> Multiplies the speed of mine id: its cycle takes that many times less. </summary>
+    public static void ApplyProgressControllerTimeBonus(string id, double bonus)
+    {
+        foreach (ProgressController.PCState mine in Mines(id))
+        {
+            mine.m_timeBonus *= bonus;
+            mine.UpdateProfitPerSec();
+        }
+    }
+
+    /// <summary> Cuts the cost of mine id's levels by that fraction. </summary>
+    public static void ApplyProgressControllerCostBonus(string id, double bonus)
+    {
+        foreach (ProgressController.PCState mine in Mines(id))
+        {
+            mine.m_costBonus *= 1.0 - bonus;
+        }
+    }
+
+    /// <summary> Adds to the profit multiplier of mine id. </summary>
+    public static void ApplyProgressControllerAddBonus(string id, double bonus)
+    {
+        foreach (ProgressController.PCState mine in Mines(id))
+        {
+            mine.m_profitBonus += bonus;
+            mine.UpdateProfitPerSec();
+        }
+    }
+
+    /// <summary> Applies a bought upgrade's bonus; a manager also makes its mine work by itself. </summary>
+    public static void ApplyUpgrade(UpgradeModel upgrade)
+    {
+        if (upgrade.m_bonusType == UpgradeModel.BonusType.Profit)
+            ApplyProgressControllerProfitBonus(upgrade.m_id, upgrade.m_bonusMult);
+        else if (upgrade.m_bonusType == UpgradeModel.BonusType.Time)
+            ApplyProgressControllerTimeBonus(upgrade.m_id, upgrade.m_bonusMult);
+        else if (upgrade.m_bonusType == UpgradeModel.BonusType.Cost)
+            ApplyProgressControllerCostBonus(upgrade.m_id, upgrade.m_bonusMult / 100);
+        else if (upgrade.m_bonusType == UpgradeModel.BonusType.Add)
+            ApplyProgressControllerAddBonus(upgrade.m_id, upgrade.m_bonusMult);
+        if (upgrade.GetCategory() == UpgradeModel.UpgradeCategory.MANAGER)
+        {
+            foreach (ProgressController.PCState mine in Mines(upgrade.m_id))
+            {
+                mine.m_autoRestart = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Adds the next upgrades not bought, from lastAdded on, until the grid holds listLength rows; returns every row
+    /// the grid holds.
+    /// </summary>
+    public static List<UpgradeItem> FillInList(int listLength, AssetUpgrades data, ref int lastAdded, UIGrid grid, UnityEngine.Object prefab, UpgradeCurrency currency, UpgradeType type)
+    {
+        int rows = grid.GetComponentsInChildren<UpgradeItem>().Length;
+        for (; lastAdded < data.AssetData.Count && rows < listLength; lastAdded++)
+        {
+            UpgradeModel upgrade = data.AssetData[lastAdded];
+            if (!s_gameState.GetIsUpgradeUnlocked(upgrade.m_type, upgrade.m_uniqueId))
+            {
+                NGUITools.AddChild(grid.gameObject, prefab as GameObject).GetComponent<UpgradeItem>().Setup(upgrade, lastAdded, currency, type);
+                rows++;
+            }
+        }
+        grid.Reposition();
+        return new List<UpgradeItem>(grid.GetComponentsInChildren<UpgradeItem>());
     }
 
     public static AssetInvestorFormula GetInvestorConfigAsset()

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -47,7 +48,7 @@ namespace UnityEngine
                     {
                         return null;
                     }
-                    loaded = (Object)JsonSerializer.Deserialize(File.ReadAllText(file), typeof(T), new JsonSerializerOptions { IncludeFields = true });
+                    loaded = (Object)JsonSerializer.Deserialize(File.ReadAllText(file), typeof(T), new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } });
                     loaded.name = path;
                 }
                 s_loaded[path] = loaded;
@@ -55,10 +56,10 @@ namespace UnityEngine
             return loaded as T;
         }
 
-        /// <summary> The scripts of that type in every loaded object, inactive ones too. </summary>
+        /// <summary> The scripts of that type in every loaded object, inactive ones too (those that have woken). </summary>
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
-            return EngineLoop.s_behaviours.FindAll(b => b is T && !b.m_destroyed).ConvertAll(b => (T)(Object)b).ToArray();
+            return EngineLoop.s_behaviours.FindAll(b => b is T && !b.m_destroyed && b.m_awoken).ConvertAll(b => (T)(Object)b).ToArray();
         }
 
         public static AsyncOperation UnloadUnusedAssets()
