@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary> Each test starts with an empty scene, fresh game time and its own data folder. </summary>
+/// <summary> Each test starts with an empty scene, fresh game time, its own data folder and a store not yet started, as a new process would. </summary>
 public abstract class EngineTest : IDisposable
 {
     protected readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -14,7 +14,23 @@ public abstract class EngineTest : IDisposable
     {
         Directory.CreateDirectory(m_dataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
+        Stop();
+    }
+
+    static void Stop()
+    {
         EngineLoop.Reset();
+        foreach (string store in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(Purchaser).GetField(store, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    /// <summary> Quits the game and starts it again, as a new process. </summary>
+    protected static void Restart()
+    {
+        Stop();
+        StartGame();
     }
 
     /// <summary> Starts the game in its "Game" scene, through the game's own start code. </summary>

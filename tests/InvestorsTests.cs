@@ -113,8 +113,7 @@ public class InvestorsTests : EngineTest
         State.m_version = 0;
         State.m_lifetimeEarnings = 100;
         ProgressGameBase.SaveGame();
-        EngineLoop.Reset();
-        StartGame();
+        Restart();
         OpenClaims();
         Assert.Equal(Versions.GameState.CLAIM_RESET_FIXUP_0, State.m_version);
         Assert.Equal(1000, State.SessionEarnings);

@@ -73,8 +73,7 @@ public class UpgradesTests : EngineTest
         Assert.Equal(3, Mine("9").m_profitBonus);
 
         ProgressGameBase.SaveGame();
-        EngineLoop.Reset();
-        StartGame();
+        Restart();
         Assert.Equal(cycle / 2, Mine("0").CycleSeconds(), 6);
         Assert.Equal(cost * 0.9, Mine("1").Cost(1), 6);
         Assert.Equal((profit + 1) * 3, Mine("2").m_profitBonus);

@@ -90,6 +90,7 @@ public class CounterFX : ProgressGameBase {
 	}
 
 	public void StartCounter(int oldAmount, int newAmount){
+		m_started = true;
 		m_running = true;
 		m_currentValueMinusValueToAdd = oldAmount;
 		m_currentValuePlusValueToAdd = newAmount;

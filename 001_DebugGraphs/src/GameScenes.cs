@@ -15,6 +15,24 @@ public static class GameScenes
         Resources.RegisterPrefab("CoreServices", BuildCoreServices);
         Resources.RegisterPrefab("prefab_UnlockItem", BuildUnlockItem);
         Resources.RegisterPrefab("prefab_UpgradeItem", BuildUpgradeItem);
+        Resources.RegisterPrefab("prefab_Dialog", delegate { return BuildDialog<DialogController>("prefab_Dialog").gameObject; });
+        Resources.RegisterPrefab("prefab_StoreParticle", BuildStoreParticle);
+        foreach (string type in new[] { "Time", "ProfitMultiply", "Subscription", "Gold" })
+        {
+            string name = "prefab_StoreItem_" + type;
+            Resources.RegisterPrefab(name, delegate { return BuildStoreItem(name); });
+        }
+        for (int i = 1; i <= ProgressGameBase.GetStoreAsset().AssetData.Count; i++)
+        {
+            string name = "StoreConfirm_Dialog " + i;
+            Resources.RegisterPrefab(name, delegate
+            {
+                StoreDialogController dialog = BuildDialog<StoreDialogController>(name);
+                dialog.gameObject.AddComponent<CounterFX>();
+                Node(dialog.gameObject, "ParticleSpawnLoc");
+                return dialog.gameObject;
+            });
+        }
     }
 
     private static GameObject Node(GameObject parent, string name)
@@ -81,6 +99,109 @@ public static class GameScenes
         return item;
     }
 
+    private static T BuildDialog<T>(string name) where T : DialogController
+    {
+        var go = new GameObject(name);
+        go.AddComponent<UIPanel>().sortingOrder = 200;
+        T dialog = go.AddComponent<T>();
+        dialog.m_backgroundBlur = Node(go, "BG Blur").AddComponent<UIButton>();
+        dialog.m_messageLabel = Label(go, "Label Message");
+        dialog.m_input = Label(go, "Input").gameObject.AddComponent<UIInput>();
+        dialog.m_okButton = Button(go, "Button OK").GetComponent<UIButton>();
+        dialog.m_okLabel = Label(dialog.m_okButton.gameObject, "Label");
+        dialog.m_cancelButton = Button(go, "Button Cancel").GetComponent<UIButton>();
+        dialog.m_cancelLabel = Label(dialog.m_cancelButton.gameObject, "Label");
+        dialog.m_okButton.onClick.Add(new EventDelegate(dialog, "OnOk"));
+        dialog.m_cancelButton.onClick.Add(new EventDelegate(dialog, "OnCancel"));
+        return dialog;
+    }
+
+    private static GameObject BuildStoreParticle()
+    {
+        var particle = new GameObject("prefab_StoreParticle");
+        particle.AddComponent<UISprite>();
+        Node(particle, "Collider").AddComponent<CollisionListener>();
+        Node(particle, "Attractor");
+        return particle;
+    }
+
+    /// <summary> A store item: its buy button, background and labels; a profit multiplier also counts its purchase with particles. </summary>
+    private static GameObject BuildStoreItem(string name)
+    {
+        var item = new GameObject(name);
+        Node(item, "BG").AddComponent<UISprite>();
+        Label(item, "Label Value");
+        Label(item, "Label Cost");
+        Button(item, "Button Buy", "Buy");
+        item.AddComponent<StoreItem>();
+        if (name == "prefab_StoreItem_ProfitMultiply")
+        {
+            Node(item, "Sprite arrowBouncing");
+            CounterFX counter = item.AddComponent<CounterFXStoreConfirm>();
+            counter.m_particlePrefab = Resources.Load("prefab_StoreParticle");
+            counter.m_maxSpawnCount = 10;
+            counter.m_spawnDuration = 0.5f;
+        }
+        return item;
+    }
+
+    private static void BuildStore(GameObject root, GameObject main)
+    {
+        Node(main, "MultiplyerUI").AddComponent<TweenScale>().enabled = false;
+        StoreController store = Popup<StoreController>(root, "popup_storeNew", "Button Shop");
+        GameObject popup = store.gameObject;
+        popup.AddComponent<ConfiguratorStoreDialogFXCounter>();
+        Button(popup, "Button Restore", "Restore purchases");
+        GameObject view = Node(popup, "ScrollView Panel");
+        view.AddComponent<UIPanel>();
+        view.AddComponent<UIScrollView>();
+        GameObject table = Node(view, "Table");
+        table.AddComponent<UITable>();
+        var sections = new System.Collections.Generic.Dictionary<ItemModel.ItemType, GameObject>();
+        foreach (var section in new[] { "Time Multipliers", "Profit Multipliers", "Gold Subscription", "Gold Store" })
+        {
+            GameObject part = Node(table, section);
+            Node(part, "BG").AddComponent<UISprite>();
+            GameObject items = Node(part, "Item Table");
+            if (section == "Gold Store")
+            {
+                items.AddComponent<UIGrid>();
+            }
+            else
+            {
+                items.AddComponent<UITable>();
+            }
+            sections.Add(section == "Time Multipliers" ? ItemModel.ItemType.Time : section == "Profit Multipliers" ? ItemModel.ItemType.Profit : section == "Gold Store" ? ItemModel.ItemType.Gold : ItemModel.ItemType.Subscription, items);
+        }
+        GameObject counter = Node(popup, "MultiplyerUI");
+        counter.AddComponent<TweenScale>().enabled = false;
+        Label(counter, "Label profitMultiplyerValue");
+        Node(popup, "Attractor_anchor");
+        AssetStoreData data = ProgressGameBase.GetStoreAsset();
+        for (int i = 0; i < data.AssetData.Count; i++)
+        {
+            ItemModel.ItemType type = data.AssetData[i].m_type;
+            GameObject go = store.InstantiateType(type, null);
+            go.transform.parent = sections[type].transform;
+            StoreItem item = go.GetComponent<StoreItem>();
+            item.Init(data, i, store, popup.GetComponent<ConfiguratorStoreDialogFXCounter>());
+            go.FindChildComponent<UILabel>("Label Value").text = type == ItemModel.ItemType.Gold || type == ItemModel.ItemType.Subscription
+                ? data.AssetData[i].m_multiplier + " gold" : "x" + data.AssetData[i].m_multiplier + (data.AssetData[i].m_hours > 0 ? " for " + data.AssetData[i].m_hours + "h" : "");
+            go.FindChildComponent<UILabel>("Label Cost").text = data.AssetData[i].m_cost + " gold";
+            go.GetComponentInChildren<UIButton>(true).onClick.Add(new EventDelegate(item.OnBuy));
+            if (type == ItemModel.ItemType.Subscription)
+            {
+                store.m_scripChildren.Add(item);
+            }
+            else if (type == ItemModel.ItemType.Gold)
+            {
+                store.m_goldChildren.Add(item);
+            }
+        }
+        Button(main, "Button Store", "Store");
+        SideButtonHookup.LinkButton<StoreController>(root, main, "Button Store");
+    }
+
     /// <summary> A scroll view holding a grid, whose first child is the list's title. </summary>
     private static UIGrid ScrollList(GameObject parent, string name, string title)
     {
@@ -99,6 +220,7 @@ public static class GameScenes
         services.AddComponent<GameUtils.Scheduler>();
         locator.Register(services.AddComponent<PersistenceController>());
         locator.Register(services.AddComponent<SoundController>());
+        services.AddComponent<Purchaser>().m_storeData = ProgressGameBase.GetStoreAsset();
         return services;
     }
 
@@ -133,6 +255,7 @@ public static class GameScenes
         BuildUnlocks(root, main);
         BuildClaimJumpers(root, main);
         BuildUpgrades(root, main);
+        BuildStore(root, main);
     }
 
     private static void BuildUpgrades(GameObject root, GameObject main)

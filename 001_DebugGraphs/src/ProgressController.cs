@@ -86,7 +86,7 @@ public class ProgressController : ProgressGameBase
 
         public double CycleSeconds()
         {
-            return m_config.m_seconds / (m_timeBonus * m_state.PurchasedTimeBonus);
+            return m_config.m_seconds / (m_timeBonus * m_state.PurchasedTimeBonus * m_state.TempBonusMultiplier(true));
         }
 
         /// <summary> Profit per cycle is the product of these, in this order; profitPerSec is that over the cycle. </summary>
@@ -97,7 +97,7 @@ public class ProgressController : ProgressGameBase
             profitBonus = m_profitBonus;
             unlockProfitBonus = UnlockBonus();
             upgradeProfitBonus = 1.0;
-            purchasedProfitBonus = m_state.m_purchasedProfitBonus;
+            purchasedProfitBonus = m_state.m_purchasedProfitBonus * m_state.TempBonusMultiplier(false);
             claimCount = m_state.Investors;
             claimBonus = m_state.InvestorBonus;
             adBonus = m_state.m_adBonusMultiplier;

@@ -23,6 +23,16 @@ public class ProgressGameBase : MonoBehaviour
         EasyUpgrade
     }
 
+    /// <summary> A store multiplier of profit (or speed) that lasts until m_expires (local time). </summary>
+    [Serializable]
+    public class TempBonus
+    {
+        public string m_id;
+        public double m_multiplier;
+        public bool m_isTimeBonus;
+        public DateTime m_expires;
+    }
+
     /// <summary> The whole persistent game state: public fields, saved by the Binarizer and set by name by SetGameData. </summary>
     [Serializable]
     public class State
@@ -52,6 +62,11 @@ public class ProgressGameBase : MonoBehaviour
         public double m_resets;
         public double m_investorsSpent;
         public double m_adBonusMultiplier = 1;
+        public List<TempBonus> m_tempBonuses = new List<TempBonus>();
+        /// <summary> Gold subscriptions held: product id to the gold they bring. </summary>
+        public Dictionary<string, int> m_goldSubscriptions = new Dictionary<string, int>();
+        /// <summary> Last week's final rank, 1 the best; 0 for none. </summary>
+        public int m_lastRank;
         /// <summary> The upgrades bought, as "type/unique id". </summary>
         public List<string> m_upgradesUnlocked = new List<string>();
         public bool m_easyUpgradesUnlocked = true;
@@ -59,6 +74,30 @@ public class ProgressGameBase : MonoBehaviour
         public bool EasyUpgradesUnlocked
         {
             get { return m_easyUpgradesUnlocked; }
+        }
+
+        /// <summary> The product of the store bonuses of that kind that have not expired. </summary>
+        public double TempBonusMultiplier(bool timeBonus)
+        {
+            double multiplier = 1;
+            foreach (TempBonus bonus in m_tempBonuses)
+            {
+                if (bonus.m_isTimeBonus == timeBonus && bonus.m_expires > DateTime.Now)
+                {
+                    multiplier *= bonus.m_multiplier;
+                }
+            }
+            return multiplier;
+        }
+
+        /// <summary> Drops the store bonuses that have expired and gives the mines their new profit. </summary>
+        public void UpdateTempBonus()
+        {
+            m_tempBonuses.RemoveAll(bonus => bonus.m_expires <= DateTime.Now);
+            foreach (ProgressController.PCState mine in m_progressControllerState.Values)
+            {
+                mine.UpdateProfitPerSec();
+            }
         }
 
         public bool GetIsUpgradeUnlocked(UpgradeModel.UpgradeModelType type, string uniqueId)
@@ -226,6 +265,41 @@ public class ProgressGameBase : MonoBehaviour
     public static MineConfigModel GetMineConfig(string id)
     {
         return GetMineConfigAsset().AssetData.Find(config => config.m_id == id);
+    }
+
+    public static AssetStoreData GetStoreAsset()
+    {
+        return Resources.Load<AssetStoreData>("StoreData");
+    }
+
+    /// <summary> A store bonus that multiplies profit (or speed) until it expires; buying the same one again renews it. </summary>
+    public static void SetupTempBonusAndTimer(string id, double multiplier, bool isTimeBonus, DateTime expires)
+    {
+        s_gameState.m_tempBonuses.RemoveAll(bonus => bonus.m_id == id);
+        s_gameState.m_tempBonuses.Add(new TempBonus { m_id = id, m_multiplier = multiplier, m_isTimeBonus = isTimeBonus, m_expires = expires });
+        Scheduler.ScheduleTask(expires, null, delegate(object data, ITask timer)
+        {
+            s_gameState.UpdateTempBonus();
+            UpdateProgressControllerLabels("all");
+        });
+    }
+
+    public static void SetupGoldSubscription(State state, string productId, int multiplier)
+    {
+        state.m_goldSubscriptions[productId] = multiplier;
+    }
+
+    public static void RemoveGoldSubscription(State state, string productId)
+    {
+        state.m_goldSubscriptions.Remove(productId);
+    }
+
+    /// <summary> The analytics prefix of the player's rank group last week; false for a player without a rank. </summary>
+    public static bool Metrics_PlayerRankGroup(out string prefix)
+    {
+        int rank = s_gameState.m_lastRank;
+        prefix = rank <= 0 ? null : rank <= 10 ? "Top10_" : rank <= 100 ? "Top100_" : "Ranked_";
+        return prefix != null;
     }
 
     public static AssetUpgrades GetUpgradesAsset()

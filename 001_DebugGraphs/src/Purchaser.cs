@@ -4,10 +4,8 @@ using UnityEngine.Purchasing.Security;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJSON;
-using Firebase.Database;
+using LitJson;
 using Firebase;
-using Firebase.Auth;
 using Firebase.Analytics;
 
 public class Purchaser : ProgressGameBase, IStoreListener
@@ -66,6 +64,7 @@ public class Purchaser : ProgressGameBase, IStoreListener
 
     public override void ChildStart()
     {
+        InitializePurchasing();
 
     }
 

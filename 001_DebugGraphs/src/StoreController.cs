@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameUtils;
-using GameUtils.Platform;
 using System.Collections.Generic;
 
 public class StoreController

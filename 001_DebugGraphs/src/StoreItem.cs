@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using System.Collections.Generic;
-using GameUtils.Events;
 using GameUtils;
 using Firebase.Analytics;
 using System.Collections;

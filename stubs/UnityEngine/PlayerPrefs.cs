@@ -14,6 +14,11 @@ namespace UnityEngine
             get { return false; }
         }
 
+        public static string identifier
+        {
+            get { return "com.example.idlemines"; }
+        }
+
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.LinuxPlayer; }
