@@ -221,6 +221,7 @@ public static class GameScenes
         locator.Register(services.AddComponent<PersistenceController>());
         locator.Register(services.AddComponent<SoundController>());
         services.AddComponent<Purchaser>().m_storeData = ProgressGameBase.GetStoreAsset();
+        locator.Register(services.AddComponent<GooglePlayLogin>());
         return services;
     }
 
@@ -256,6 +257,40 @@ public static class GameScenes
         BuildClaimJumpers(root, main);
         BuildUpgrades(root, main);
         BuildStore(root, main);
+        BuildProfile(root);
+    }
+
+    private static void BuildProfile(GameObject root)
+    {
+        StatsController stats = Popup<StatsController>(root, "popup_profile", "Button Profile Back");
+        GameObject popup = stats.gameObject;
+        foreach (string label in new[] { "Label Badges Value", "Label Cash Value", "Label Session Earnings Value", "Label Lifetime Earnings Value",
+            "Label Total Bonus Value", "Label Investors Sacrificed Value", "Label Sign In", "Label Display Name Value" })
+        {
+            Label(popup, label);
+        }
+        foreach (string button in new[] { "Button Leaderboard", "Button Achievments", "Button Reset Game", "Button Load", "Button Save",
+            "Button Ledger", "Button Noti On", "Button Noti Off", "Button Noti Settings" })
+        {
+            Button(popup, button, button.Substring("Button ".Length));
+        }
+        Label(Button(popup, "Button Connect"), "SignInWithGoogle");
+        Label(Button(popup, "Button Display Name"), "Label Display Button", "Change Name");
+        Button(popup, "Send Feedback Button", "Send Feedback").AddComponent<SendData>();
+        Node(popup, "Slider Music").AddComponent<UISlider>();
+        Node(popup, "Slider Sound").AddComponent<UISlider>();
+        Node(popup, "Notification Table").AddComponent<UITable>();
+        Button(Node(popup, "DebugStuff"), "Email Debug", "Email Debug");
+        GameObject ledger = Node(popup, "ScrollView Ledger Anchor");
+        GameObject names = Node(ledger, "ScrollView Number Names");
+        names.AddComponent<UIPanel>();
+        names.AddComponent<UIScrollView>();
+        Label(names, "Label Number Names");
+        Label(names, "Label Number Values");
+        ledger.SetActive(false);
+        Button(popup, "Button Ledger Back", "Back").SetActive(false);
+        GameObject buttons = Node(root, "ButtonUI");
+        Button(buttons, "Button Stats", "Profile").GetComponent<UIButton>().onClick.Add(new EventDelegate(stats, "ToggleGameObject"));
     }
 
     private static void BuildUpgrades(GameObject root, GameObject main)

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Firebase.Auth;
+using Firebase.Storage;
 using GameUtils;
 using UnityEngine;
 
@@ -18,6 +20,8 @@ public class PersistenceController : MonoBehaviour
     }
 
     private const float kAutoSaveSeconds = 10f;
+    private const string kCloudBucket = "gs://game-saves";
+    private const long kMaxSaveBytes = 16 * 1024 * 1024;
 
     private readonly List<Action> m_onPostDeserialize = new List<Action>();
     private readonly List<Action> m_onRestored = new List<Action>();
@@ -71,6 +75,64 @@ public class PersistenceController : MonoBehaviour
         ProgressGameBase.s_gameState.m_lastSaved = DateTime.UtcNow;
         Directory.CreateDirectory(Path.GetDirectoryName(SavePath));
         File.WriteAllBytes(SavePath, Binarizer.ToBinaryBytes(ProgressGameBase.s_gameState));
+    }
+
+    private static StorageReference CloudSave(FirebaseUser user)
+    {
+        return FirebaseStorage.DefaultInstance.GetReferenceFromUrl(kCloudBucket).Child("saves").Child(user.UserId).Child("gamestate.sav");
+    }
+
+    /// <summary> Saves the game state (data, when given) to the user's cloud file; refused without a user. </summary>
+    public static void DoSave(SaveType type, object data, FirebaseUser user, Action<bool, StorageMetadata> onComplete, object extra)
+    {
+        if (user == null)
+        {
+            onComplete(false, null);
+            return;
+        }
+        var state = (ProgressGameBase.State)(data ?? ProgressGameBase.s_gameState);
+        state.m_lastSaved = DateTime.UtcNow;
+        onComplete(true, CloudSave(user).PutBytesAsync(Binarizer.ToBinaryBytes(state)).Result);
+    }
+
+    /// <summary>
+    /// Loads the user's cloud file into the game state and runs the mines for the time since it was saved (unless told
+    /// to skip that once); the caller then runs the restore callbacks. Fails without a user or a file.
+    /// </summary>
+    public static void DoLoad(SaveType type, Action<bool> onComplete, FirebaseUser user)
+    {
+        byte[] bytes = null;
+        try
+        {
+            bytes = user != null ? CloudSave(user).GetBytesAsync(kMaxSaveBytes).Result : null;
+        }
+        catch (AggregateException e)
+        {
+            Log.Warning(e.InnerException.Message);
+        }
+        ProgressGameBase.State loaded = bytes != null ? Binarizer.FromBinaryBytes<ProgressGameBase.State>(bytes) : null;
+        if (loaded != null)
+        {
+            ProgressGameBase.s_gameState = loaded;
+            Instance.m_returning = true;
+            Instance.RunOfflineTime();
+        }
+        onComplete(loaded != null);
+    }
+
+    public static void UploadBytes(byte[] bytes, StorageReference reference)
+    {
+        reference.PutBytesAsync(bytes);
+    }
+
+    /// <summary> Deletes the local save, and the cloud one of the user given. </summary>
+    public static void DeleteSaves(FirebaseUser user)
+    {
+        File.Delete(SavePath);
+        if (user != null)
+        {
+            CloudSave(user).DeleteAsync();
+        }
     }
 
     /// <summary> Runs every mine of the restored state for the time since it was saved, unless told to skip it once. </summary>

@@ -65,6 +65,13 @@ public class ProgressGameBase : MonoBehaviour
         public List<TempBonus> m_tempBonuses = new List<TempBonus>();
         /// <summary> Gold subscriptions held: product id to the gold they bring. </summary>
         public Dictionary<string, int> m_goldSubscriptions = new Dictionary<string, int>();
+        /// <summary> The name chosen for the leaderboard; empty for the account's own. </summary>
+        public string m_displayName = "";
+        public int m_nameChangesLeft = 3;
+        /// <summary> Notifications: 0 with sound, 1 silenced. </summary>
+        public int m_notiSettings;
+        public bool m_didLoginToGPGS;
+        public bool m_stayAnonymous;
         /// <summary> Last week's final rank, 1 the best; 0 for none. </summary>
         public int m_lastRank;
         /// <summary> The upgrades bought, as "type/unique id". </summary>
@@ -251,6 +258,25 @@ public class ProgressGameBase : MonoBehaviour
 
     /// <summary> Skips the offline earnings of the next restore (set around a cloud load). </summary>
     public static bool DisableNextOfflnFundsCalc { get; set; }
+
+    /// <summary> The Android fragment of the game's native part: null, as there is no Android here. </summary>
+    protected static AndroidJavaClass FragmentClass
+    {
+        get { return null; }
+    }
+
+    protected static PersistenceController GetPersistanceController()
+    {
+        return PersistenceController.Instance;
+    }
+
+    /// <summary> Wipes the local and cloud saves and starts again from a fresh state. </summary>
+    protected static void ResetGame()
+    {
+        PersistenceController.DeleteSaves(Locator.Instance.Locate<GooglePlayLogin>().GetUser());
+        s_gameState = new State();
+        SaveGame(true);
+    }
 
     protected static List<ProgressController> s_progressControllers = new List<ProgressController>();
 

@@ -27,17 +27,19 @@ public class EventDelegate
         get { return mCallback != null ? mCallback.Method.Name : mMethodName; }
     }
 
-    /// <summary> The parameterless method of that name, public or not, the most derived first. </summary>
+    /// <summary> The method of that name, public or not, the most derived first, that can be called without arguments. </summary>
     MethodInfo Method
     {
         get
         {
             for (System.Type t = mTarget.GetType(); t != null; t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-                if (m != null)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    return m;
+                    if (m.Name == mMethodName && System.Array.TrueForAll(m.GetParameters(), p => p.IsOptional))
+                    {
+                        return m;
+                    }
                 }
             }
             return null;
@@ -67,7 +69,7 @@ public class EventDelegate
             Debug.LogError("Could not find method '" + mMethodName + "' on " + mTarget.GetType());
             return false;
         }
-        method.Invoke(mTarget, BindingFlags.DoNotWrapExceptions, null, null, null);
+        method.Invoke(mTarget, BindingFlags.DoNotWrapExceptions, null, System.Array.ConvertAll(method.GetParameters(), p => p.DefaultValue), null);
         return true;
     }
 

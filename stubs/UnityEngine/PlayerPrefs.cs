@@ -19,6 +19,12 @@ namespace UnityEngine
             get { return "com.example.idlemines"; }
         }
 
+        /// <summary> Hands the URL to the machine's handler for it: here it is logged. </summary>
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Open URL: " + url);
+        }
+
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.LinuxPlayer; }
