@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using GoogleMobileAds.Api;
 using GameUtils;
-using MemoryUtils;
 
 public class AdProviderAdMob : IAdProvider
 {	

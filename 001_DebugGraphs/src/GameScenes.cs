@@ -258,6 +258,27 @@ public static class GameScenes
         BuildUpgrades(root, main);
         BuildStore(root, main);
         BuildProfile(root);
+        BuildAds(root, main);
+    }
+
+    private static void BuildAds(GameObject root, GameObject main)
+    {
+        WatchAdController ads = Popup<WatchAdController>(root, "popup_ads", "Button No");
+        GameObject popup = ads.gameObject;
+        Label(popup, "Label Title", "Watch an ad for a profit bonus");
+        Button(popup, "Button Watch", "Watch Ad");
+        Label(popup, "Timer Label");
+        Node(popup, "Ads_ProgressBar").AddComponent<UISprite>();
+        GameObject debug = Node(popup, "Debug");
+        foreach (string network in new[] { "Sprite AdMob", "Sprite Unity", "Sprite App Lovin" })
+        {
+            Button(debug, network, network.Substring("Sprite ".Length));
+        }
+        GameObject reward = Node(root, "popup_AdsReward");
+        reward.AddComponent<AdsRewardController>();
+        reward.SetActive(false);
+        Button(main, "Button Watch", "Watch Ad");
+        SideButtonHookup.LinkButton<WatchAdController>(root, main, "Button Watch");
     }
 
     private static void BuildProfile(GameObject root)

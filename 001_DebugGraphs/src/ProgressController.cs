@@ -100,7 +100,7 @@ public class ProgressController : ProgressGameBase
             purchasedProfitBonus = m_state.m_purchasedProfitBonus * m_state.TempBonusMultiplier(false);
             claimCount = m_state.Investors;
             claimBonus = m_state.InvestorBonus;
-            adBonus = m_state.m_adBonusMultiplier;
+            adBonus = m_state.AdBonus();
             profitPerSec = mineCount * baseProfit * profitBonus * unlockProfitBonus * upgradeProfitBonus * purchasedProfitBonus
                 * Math.Max(1.0, claimCount * claimBonus) * adBonus / CycleSeconds();
         }

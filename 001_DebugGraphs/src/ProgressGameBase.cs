@@ -62,6 +62,40 @@ public class ProgressGameBase : MonoBehaviour
         public double m_resets;
         public double m_investorsSpent;
         public double m_adBonusMultiplier = 1;
+        public DateTime m_adWatchStartDT;
+        /// <summary> When the ad bonus ends (UTC). </summary>
+        public DateTime m_adWatchDueDT;
+        public int m_adsWatched;
+        public int m_lastAdProvider;
+        [NonSerialized]
+        private TimerTask m_adBonusTimer;
+
+        public int AdBonusMultiplier
+        {
+            set { m_adBonusMultiplier = value; }
+        }
+
+        /// <summary> The ad bonus timer while it runs; after a load, it is started again for the time left. </summary>
+        public TimerTask GetAdBonusTimer()
+        {
+            if ((m_adBonusTimer == null || m_adBonusTimer.Canceled) && m_adWatchDueDT > DateTime.UtcNow)
+            {
+                m_adBonusTimer = Scheduler.ScheduleTask(m_adWatchDueDT.ToLocalTime(), DateTime.Now, 0);
+            }
+            return m_adBonusTimer != null && !m_adBonusTimer.Complete && !m_adBonusTimer.Canceled ? m_adBonusTimer : null;
+        }
+
+        public void SetAdBonusTimer(TimerTask timer)
+        {
+            m_adBonusTimer = timer;
+        }
+
+        /// <summary> While the ad bonus runs: its multiplier, at most 5 over six hours left, 3 over three, else 2. </summary>
+        public double AdBonus()
+        {
+            double hoursLeft = (m_adWatchDueDT - DateTime.UtcNow).TotalHours;
+            return hoursLeft <= 0 ? 1 : Math.Min(m_adBonusMultiplier, hoursLeft > 6 ? 5 : hoursLeft > 3 ? 3 : 2);
+        }
         public List<TempBonus> m_tempBonuses = new List<TempBonus>();
         /// <summary> Gold subscriptions held: product id to the gold they bring. </summary>
         public Dictionary<string, int> m_goldSubscriptions = new Dictionary<string, int>();
@@ -252,6 +286,16 @@ public class ProgressGameBase : MonoBehaviour
     }
 
     public static State s_gameState = new State();
+
+    /// <summary> The notification profiles: with sound, and silenced. </summary>
+    protected const string kMainNotiProfile = "main";
+    protected const string kSilentNotiProfile = "silent";
+
+    /// <summary> Appends the duration as "2h:13m:5s". </summary>
+    public static void PrettyPrintTimeDuration(TimeSpan ts, ref System.Text.StringBuilder sb)
+    {
+        sb.Append((int)ts.TotalHours).Append("h:").Append(ts.Minutes).Append("m:").Append(ts.Seconds).Append('s');
+    }
 
     /// <summary> What "buy all" would pay for the cash upgrades, as the upgrades popup last opened. </summary>
     public static double s_lastUpgradeCost;

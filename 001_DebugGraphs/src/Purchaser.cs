@@ -5,7 +5,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
+using Firebase.Database;
 using Firebase;
+using Firebase.Auth;
 using Firebase.Analytics;
 
 public class Purchaser : ProgressGameBase, IStoreListener

@@ -22,6 +22,13 @@ namespace UnityEngine
         internal static readonly Stopwatch s_clock = Stopwatch.StartNew();
         static double s_lastFrame = -1;
         static int s_building;
+        static readonly List<Action> s_nextFrame = new List<Action>();
+
+        /// <summary> For the services' stand-ins: runs the action at the start of the next frame. </summary>
+        internal static void NextFrame(Action action)
+        {
+            s_nextFrame.Add(action);
+        }
 
         /// <summary> The frame rate Run aims at. </summary>
         public static float targetFrameTime = 1f / 60f;
@@ -29,6 +36,12 @@ namespace UnityEngine
         public static void RunFrame()
         {
             UnityEngine.SceneManagement.SceneManager.LoadPending();
+            Action[] due = s_nextFrame.ToArray();
+            s_nextFrame.Clear();
+            foreach (Action action in due)
+            {
+                action();
+            }
             double now = s_clock.Elapsed.TotalSeconds;
             Time.BeginFrame(s_lastFrame < 0 ? 0f : (float)Math.Min(now - s_lastFrame, Time.kMaximumDeltaTime));
             s_lastFrame = now;
@@ -159,6 +172,7 @@ namespace UnityEngine
             s_objects.Clear();
             s_behaviours.Clear();
             s_pendingDestroy.Clear();
+            s_nextFrame.Clear();
             s_lastFrame = -1;
             UnityEngine.SceneManagement.SceneManager.s_active = "";
             Time.Reset();
