@@ -24,22 +24,6 @@ public class AdsTests : EngineTest
         EngineLoop.Run(0.2f);
     }
 
-    static string Capture(Action action)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void FinishedAdsStartAndExtendTheBonusUpToNineHours()
     {

@@ -41,6 +41,23 @@ public abstract class EngineTest : IDisposable
         EngineLoop.RunFrame();
     }
 
+    /// <summary> What the action writes to standard output. </summary>
+    protected static string Capture(Action action)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     protected static GameObject Find(string name)
     {
         GameObject found = null;

@@ -6,22 +6,6 @@ using Xunit;
 
 public class TaggedLogTests : EngineTest
 {
-    static string Capture(Action action)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void TagPrintsThroughDebugUnlessSwitchedOff()
     {
