@@ -20,6 +20,7 @@ public abstract class EngineTest : IDisposable
     static void Stop()
     {
         EngineLoop.Reset();
+        ProgressGameBase.s_testEndOfWeek = false;
         foreach (string store in new[] { "m_StoreController", "m_StoreExtensionProvider" })
         {
             typeof(Purchaser).GetField(store, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);

@@ -17,6 +17,7 @@ public static class GameScenes
         Resources.RegisterPrefab("prefab_UpgradeItem", BuildUpgradeItem);
         Resources.RegisterPrefab("prefab_Dialog", delegate { return BuildDialog<DialogController>("prefab_Dialog").gameObject; });
         Resources.RegisterPrefab("prefab_StoreParticle", BuildStoreParticle);
+        Resources.RegisterPrefab("prefab_Score_Board_Entry", BuildScoreBoardEntry);
         foreach (string type in new[] { "Time", "ProfitMultiply", "Subscription", "Gold" })
         {
             string name = "prefab_StoreItem_" + type;
@@ -222,6 +223,8 @@ public static class GameScenes
         locator.Register(services.AddComponent<SoundController>());
         services.AddComponent<Purchaser>().m_storeData = ProgressGameBase.GetStoreAsset();
         locator.Register(services.AddComponent<GooglePlayLogin>());
+        locator.Register(services.AddComponent<DatabaseController>());
+        locator.Register(services.AddComponent<EarningsCompetionConnect>());
         return services;
     }
 
@@ -258,6 +261,7 @@ public static class GameScenes
         BuildUpgrades(root, main);
         BuildStore(root, main);
         BuildProfile(root);
+        BuildLeaderboard(root);
         BuildAds(root, main);
     }
 
@@ -312,6 +316,63 @@ public static class GameScenes
         Button(popup, "Button Ledger Back", "Back").SetActive(false);
         GameObject buttons = Node(root, "ButtonUI");
         Button(buttons, "Button Stats", "Profile").GetComponent<UIButton>().onClick.Add(new EventDelegate(stats, "ToggleGameObject"));
+    }
+
+    /// <summary> The leaderboard popup with its week summary and tutorial, and the popup of one player's stats. </summary>
+    private static void BuildLeaderboard(GameObject root)
+    {
+        GameObject popup = Popup<EarningsReportController>(root, "popup_leaderboard", "Button Earnings Back").gameObject;
+        Label(popup, "Label Header Ladder");
+        Label(popup, "Label Footer");
+        GameObject view = Node(popup, "ScrollView ScoreBoard");
+        view.AddComponent<UIPanel>();
+        view.AddComponent<UIScrollView>();
+        Node(view, "Table ScoreBoard").AddComponent<UITable>();
+        Button(popup, "Button TestEndOfWeek", "Test end of week");
+        GameObject summary = Node(popup, "Week Summary");
+        foreach (string label in new[] { "Label Summary Title", "Label Summary Rank", "Label Summary Earnings", "Label Summary History" })
+        {
+            Label(summary, label);
+        }
+        Button(summary, "Button Summary Close", "OK").GetComponent<UIButton>().onClick.Add(new EventDelegate(summary.AddComponent<LadderSummaryController>(), "Close"));
+        summary.SetActive(false);
+        GameObject tutorial = Node(root, "Tutorial_Ladder");
+        Label(tutorial, "Label Tutorial", "Race the players of your claim: the biggest growth of the week wins!");
+        Button(tutorial, "Button Tutorial OK", "OK").GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate { tutorial.SetActive(false); }));
+        tutorial.SetActive(false);
+
+        GameObject stats = Node(root, "popup_PlayerStats");
+        stats.AddComponent<UIPanel>();
+        foreach (string label in new[] { "Label Name", "Label UnicodeName", "Label Current Week percentage", "Label Earnings Start Value",
+            "Label Earnings Current Value", "Label Timer", "Label profitMultiplyerValue", "Label Previous Rank Value", "Label Best Rank Value" })
+        {
+            Label(stats, label);
+        }
+        foreach (UILabel counted in new[] { Label(stats, "Label Rank"), Label(Node(stats, "Trophies"), "Label Trophies Value") })
+        {
+            counted.gameObject.AddComponent<Counter>().m_counterLabel = counted;
+        }
+        GameObject active = Node(stats, "Sprite Active Miner");
+        active.AddComponent<UISprite>();
+        active.AddComponent<TweenColor>().enabled = false;
+        Button(stats, "Button Player Stats Back", "Back");
+        stats.AddComponent<PlayerStatsController>();
+        stats.SetActive(false);
+    }
+
+    /// <summary> A leaderboard card: tapped, it shows its player's stats; the board centres on the player's own. </summary>
+    private static GameObject BuildScoreBoardEntry()
+    {
+        var card = new GameObject("prefab_Score_Board_Entry");
+        card.AddComponent<UIWidget>();
+        card.AddComponent<UIDragScrollView>();
+        card.AddComponent<UICenterOnChild>().enabled = false;
+        Label(card, "Label Place");
+        Label(card, "Label Name");
+        Label(card, "Label Score");
+        Node(card, "Sprite Online").AddComponent<UISprite>().gameObject.SetActive(false);
+        card.AddComponent<UIButton>().onClick.Add(new EventDelegate(card.AddComponent<EarningsCard>(), "ShowStats"));
+        return card;
     }
 
     private static void BuildUpgrades(GameObject root, GameObject main)

@@ -71,6 +71,10 @@ public class PersistenceController : MonoBehaviour
 
     public void SaveLocal()
     {
+        if (ProgressGameBase.s_testEndOfWeek)
+        {
+            return;
+        }
         m_sinceSave = 0f;
         ProgressGameBase.s_gameState.m_lastSaved = DateTime.UtcNow;
         Directory.CreateDirectory(Path.GetDirectoryName(SavePath));

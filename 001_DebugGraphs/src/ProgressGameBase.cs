@@ -106,8 +106,23 @@ public class ProgressGameBase : MonoBehaviour
         public int m_notiSettings;
         public bool m_didLoginToGPGS;
         public bool m_stayAnonymous;
-        /// <summary> Last week's final rank, 1 the best; 0 for none. </summary>
+        /// <summary> The rank on the leaderboard, 1 the best; 0 for none. Kept through the week, so after its end it is last week's final rank. </summary>
         public int m_lastRank;
+        public int m_bestRank = int.MaxValue;
+        public bool m_leaderboardUnlocked;
+        /// <summary> The ladder's tutorial has been shown. </summary>
+        public bool m_ladderAgreement;
+        /// <summary> The competition week these numbers belong to; 0 before the first connection. </summary>
+        public int m_weekOfYear;
+        /// <summary> The week ended since the leaderboard was last shown: its summary waits. </summary>
+        public bool m_weekChanged;
+        /// <summary> Last week's final rank waits to be committed to the player's rank history. </summary>
+        public bool m_weekEndRankUpdate;
+        /// <summary> Lifetime earnings when last week started, and when it ended (this week's start). </summary>
+        public double m_lastWeekStartEarnings;
+        public double m_trophyCount;
+        /// <summary> User id to the rank first seen for them on the board. </summary>
+        public Dictionary<string, int> m_playerRanks = new Dictionary<string, int>();
         /// <summary> The upgrades bought, as "type/unique id". </summary>
         public List<string> m_upgradesUnlocked = new List<string>();
         public bool m_easyUpgradesUnlocked = true;
@@ -153,6 +168,12 @@ public class ProgressGameBase : MonoBehaviour
             {
                 m_upgradesUnlocked.Add(type + "/" + uniqueId);
             }
+        }
+
+        /// <summary> The numbers are those of the competition's current week. </summary>
+        public bool InSync()
+        {
+            return m_weekOfYear == EarningsCompetionConnect.s_weekOfYear;
         }
 
         public void ClearAllUpgrades()
@@ -295,6 +316,58 @@ public class ProgressGameBase : MonoBehaviour
     public static void PrettyPrintTimeDuration(TimeSpan ts, ref System.Text.StringBuilder sb)
     {
         sb.Append((int)ts.TotalHours).Append("h:").Append(ts.Minutes).Append("m:").Append(ts.Seconds).Append('s');
+    }
+
+    /// <summary> The end-of-week test runs (saving stops); the leaderboard's week countdown runs. </summary>
+    public static bool s_testEndOfWeek;
+    public static bool s_weekEndTimer;
+
+    public static AssetLadder GetLaddetAsset()
+    {
+        return Resources.Load<AssetLadder>("Ladder");
+    }
+
+    /// <summary> Leaves out the entries the board cannot rank: no user, or a score that is not a number. </summary>
+    public static bool FilterBoardEntry(BoardEntry entry)
+    {
+        return !string.IsNullOrEmpty(entry.m_userId) && !double.IsNaN(entry.m_score) && !double.IsInfinity(entry.m_score);
+    }
+
+    /// <summary> The score is the week's growth in percent of the earnings the week started with. </summary>
+    public static string GetScoreValueText(double score)
+    {
+        return score.ToString("N1") + "%";
+    }
+
+    /// <summary> How long, at this profit, until the weekly earnings reach the score of the next place up. </summary>
+    public static string TimeToOvertakeString(int place, double nextPlaceScore, double startOfWeekEarnings, double weeklyEarnings, double profitPerSec, bool shortFormat)
+    {
+        double seconds = (nextPlaceScore / 100 * startOfWeekEarnings - weeklyEarnings) / profitPerSec;
+        if (place <= 0)
+        {
+            return "In the lead!";
+        }
+        return startOfWeekEarnings <= 0 || profitPerSec <= 0 ? "--" : seconds <= 0 ? "Overtaking!" : CountdownTimeDHMS(seconds);
+    }
+
+    /// <summary> True when the text has a character beyond ASCII, which the plain font lacks. </summary>
+    public static bool ContainsUnicode(string text)
+    {
+        return text != null && text.Any(c => c > 127);
+    }
+
+    /// <summary> "05:04:03" </summary>
+    public static string CountdownTimeHMS(double seconds)
+    {
+        TimeSpan ts = TimeSpan.FromSeconds(Math.Max(0, seconds));
+        return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+    }
+
+    /// <summary> "2d 05:04:03" </summary>
+    public static string CountdownTimeDHMS(double seconds)
+    {
+        TimeSpan ts = TimeSpan.FromSeconds(Math.Max(0, seconds));
+        return string.Format("{0}d {1:00}:{2:00}:{3:00}", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
     }
 
     /// <summary> What "buy all" would pay for the cash upgrades, as the upgrades popup last opened. </summary>

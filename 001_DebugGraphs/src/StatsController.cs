@@ -754,6 +754,7 @@ public class StatsController : ProgressGamePopupBase {
     }
 
     public void ShowLeaderboard() {
+        TypeExtensions.GetNGUIRoot().GetComponentInChildren<EarningsReportController>(true).ActivateGameObject();
     }
     #endregion
 }

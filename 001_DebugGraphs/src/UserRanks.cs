@@ -18,12 +18,13 @@ public class UserRanks
     public Dictionary<string, object> ToDictionary()
     {
         string rankHistStr = string.Empty;
-        // Writes at most the first ten ranks, newest index first, joined by "_": for a list of 5,
+        // Writes at most the last ten ranks, newest index first, joined by "_": for a list of 5,
         // 8, 3 this gives "3_8_5".
-        for(int i = Math.Min(kMaxRankHistory, m_rankHistory.Count) - 1; i >= 0; i--)
+        int oldest = Math.Max(0, m_rankHistory.Count - kMaxRankHistory);
+        for(int i = m_rankHistory.Count - 1; i >= oldest; i--)
         {
             rankHistStr += m_rankHistory[i];
-            if(i > 0)
+            if(i > oldest)
             {
                 rankHistStr += "_";
             }
@@ -71,6 +72,7 @@ public class UserRanks
             }
 
             string[] rankSplit = str.Split('_');
+            int count = m_rankHistory.Count;
             if (rankSplit.Length > 0)
             {
                 foreach (string rankStr in rankSplit)
@@ -78,16 +80,12 @@ public class UserRanks
                     try
                     {
                         int rank = -1;
+                        // The newest comes first, so each rank goes before those of this string
+                        // already read; together they follow any already in the list.
                         if (Int32.TryParse(rankStr, out rank))
                         {
-                            m_rankHistory.Add(rank);
+                            m_rankHistory.Insert(count, rank);
                         }
-
-
-
-                        // Returning here stops after the first piece, so at most one rank is added
-                        // per call; ranks append to any already in the list.
-                        return true;
                     }
                     catch (Exception e)
                     {
@@ -97,6 +95,7 @@ public class UserRanks
                     }
                 }
             }
+            return true;
         }
         // False for a null or empty string.
         return false;

@@ -162,11 +162,15 @@ namespace UnityEngine
         /// <summary> Destroys every object at once and starts game time again. </summary>
         public static void Reset()
         {
-            foreach (var go in s_objects.ToArray())
+            // What a script makes as it goes (OnDisable finding the services anew) goes too.
+            while (s_objects.Exists(go => go.transform.parent == null))
             {
-                if (go.transform.parent == null)
+                foreach (var go in s_objects.ToArray())
                 {
-                    DestroyNow(go);
+                    if (go.transform.parent == null)
+                    {
+                        DestroyNow(go);
+                    }
                 }
             }
             s_objects.Clear();
