@@ -263,6 +263,49 @@ public static class GameScenes
         BuildProfile(root);
         BuildLeaderboard(root);
         BuildAds(root, main);
+        BuildTutorial(root, main);
+    }
+
+    /// <summary> The buy amount selector, the tutorial's hints with the copies of the buttons they point at, and their manager on the root. </summary>
+    private static void BuildTutorial(GameObject root, GameObject main)
+    {
+        GameObject buyCount = Node(main, "prefab_OptionMenu_BuyAmount");
+        buyCount.AddComponent<UIPanel>();
+        BuyCountController selector = buyCount.AddComponent<BuyCountController>();
+        foreach (int option in new[] { 1, 10, 100, -1 })
+        {
+            int chosen = option;
+            Button(buyCount, option < 0 ? "Button MAX" : "Button x" + option, option < 0 ? "MAX" : "x" + option).GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate { selector.SetBuyCountOption(chosen); }));
+        }
+        var hints = new System.Collections.Generic.Dictionary<string, GameObject>();
+        foreach (string[] hint in new[] {
+            new[] { "Tutorial01_Welcome", "Welcome, miner! Tap the mine to dig." },
+            new[] { "Tutorial01a-MineLVL", "Buy a level: each one digs up more." },
+            new[] { "Tutorial02_Upgrades", "An upgrade is in reach!" },
+            new[] { "Tutorial03-Mine_Purchase", "Enough for your next mine: buy it!" },
+            new[] { "Tutorial04-1_10_100_MAX", "Choose how many levels a buy gets." },
+            new[] { "Tutorial05-Miner", "Hire a manager to dig for you." },
+            new[] { "Tutorial06-Ads", "Watch an ad to multiply your profit." },
+            new[] { "Tutorial07-ClaimJumpers", "Claim jumpers want in: claim them for a bonus." } })
+        {
+            hints[hint[0]] = Node(root, hint[0]);
+            hints[hint[0]].AddComponent<UIPanel>();
+            Label(hints[hint[0]], "Label Hint", hint[1]);
+            hints[hint[0]].SetActive(false);
+        }
+        Button(hints["Tutorial02_Upgrades"], "Button Upgrades (1)", "Upgrades");
+        GameObject buy = Button(hints["Tutorial03-Mine_Purchase"], "Button_BuyProgressLevel (1)");
+        foreach (string label in new[] { "Label Buy", "Label Number To Buy", "Label Cost", "Label Denomination" })
+        {
+            Label(buy, label);
+        }
+        Button(hints["Tutorial05-Miner"], "Button Miners (1)", "Managers");
+        Button(hints["Tutorial06-Ads"], "Button Watch Ad dummy", "Watch Ad");
+        SideButtonHookup.LinkButton<WatchAdController>(root, hints["Tutorial06-Ads"], "Button Watch Ad dummy");
+        Button(hints["Tutorial07-ClaimJumpers"], "Button Claim Jumpers Dummy", "Claim Jumpers");
+        Label(hints["Tutorial07-ClaimJumpers"], "Label Mult_Time Value Dummy");
+        SideButtonHookup.LinkButton<InvestorsController>(root, hints["Tutorial07-ClaimJumpers"], "Button Claim Jumpers Dummy");
+        root.AddComponent<TutorialManager>();
     }
 
     private static void BuildAds(GameObject root, GameObject main)
@@ -400,6 +443,11 @@ public static class GameScenes
 
         ManagersController managers = Popup<ManagersController>(root, "popup_miners", "Button Miners Back");
         ScrollList(managers.gameObject, "ScrollView Managers", "Managers");
+        // The tutorial finds these two through the Locator, with their data, before they first open.
+        upgrades.m_upgradeData = ProgressGameBase.GetUpgradesAsset();
+        managers.m_managersData = ProgressGameBase.GetManagerAsset();
+        Locator.Instance.Register(upgrades);
+        Locator.Instance.Register(managers);
         Button(main, "Button Miners", "Managers");
         SideButtonHookup.LinkButton<ManagersController>(root, main, "Button Miners");
     }
@@ -415,7 +463,6 @@ public static class GameScenes
         Button(popup, "Button Claim No Reset", "Claim without reset").GetComponent<UIButton>().onClick.Add(new EventDelegate(claims, "OnBuyNoReset"));
         Button(popup, "Button Debug Reset", "Debug reset").AddComponent<DebugReset>();
         Button(main, "Button Claim Jumpers", "Claim Jumpers");
-        SideButtonHookup.LinkButton<InvestorsController>(root, main, "Button Claim Jumpers");
     }
 
     private static void BuildUnlocks(GameObject root, GameObject main)
@@ -467,7 +514,7 @@ public static class GameScenes
         workPanel.AddComponent<UIPanel>();
         GameObject work = Node(workPanel, "Button Work");
         work.AddComponent<UISprite>();
-        Button(work, "Sprite Work");
+        Button(work, "Sprite Work").AddComponent<Collider>();
         GameObject buyPanel = Node(mine, "Foreground Buy");
         buyPanel.AddComponent<UIPanel>();
         GameObject buy = Button(buyPanel, "Button_BuyProgressLevel");

@@ -106,6 +106,8 @@ public class ProgressGameBase : MonoBehaviour
         public int m_notiSettings;
         public bool m_didLoginToGPGS;
         public bool m_stayAnonymous;
+        /// <summary> The tutorial's hints shown so far, 0 to 8 (done). </summary>
+        public int m_tutorialStage;
         /// <summary> The rank on the leaderboard, 1 the best; 0 for none. Kept through the week, so after its end it is last week's final rank. </summary>
         public int m_lastRank;
         public int m_bestRank = int.MaxValue;
@@ -641,6 +643,19 @@ public class ProgressGameBase : MonoBehaviour
     void Update()
     {
         ChildUpdate();
+    }
+
+    /// <summary> Puts the object and its children on the layer, when it is not there already. </summary>
+    protected void CheckAndUpdateLayer(string layerName)
+    {
+        int layer = LayerMask.NameToLayer(layerName);
+        if (gameObject.layer != layer)
+        {
+            foreach (Transform child in GetComponentsInChildren<Transform>(true))
+            {
+                child.gameObject.layer = layer;
+            }
+        }
     }
 
     public virtual void Link()

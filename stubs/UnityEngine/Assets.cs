@@ -151,6 +151,12 @@ namespace UnityEngine
     {
     }
 
+    /// <summary> Nothing collides here: it keeps whether it is enabled. </summary>
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
     public class MeshRenderer : Renderer
     {
     }
