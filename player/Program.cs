@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Starts the game and plays it from standard input, one command a line, running frames in real time between
-/// them: tap PATH, wait SECONDS, show [PATH], type PATH TEXT, menu PATH ITEM, quit. A PATH is names split by
+/// them: tap PATH, wait SECONDS, show [PATH], type PATH TEXT, press CONTROL, menu PATH ITEM, quit. A PATH is names split by
 /// "/", each a descendant of the one before.
 /// </summary>
 public static class Program
@@ -69,6 +69,12 @@ public static class Program
                 if (input != null)
                 {
                     input.value = rest.Substring(split + 1);
+                }
+                return;
+            case "press":
+                if (!InControl.InputManager.Press(rest))
+                {
+                    Console.WriteLine("unknown control: " + rest);
                 }
                 return;
             case "menu":

@@ -25,7 +25,12 @@ public class TutorialTests : EngineTest
         State.Funds = funds;
         ProgressGameBase.SaveGame();
         Restart();
-        UntilTutorialStarts();
+        EngineLoop.Run(1.2f);
+        if (Shown("popup_WelcomeBack"))
+        {
+            Tap("Button Collect");
+        }
+        EngineLoop.Run(0.9f);
     }
 
     [Fact]

@@ -191,7 +191,7 @@ public abstract class Controllable : ProgressGameBase
                 hasDefault = true;
                 break;
             }
-            else if (nav != null && nav.UIEnabled() && !IsFiltered(nav))
+            else if (firstStop == null && nav != null && nav.UIEnabled() && !IsFiltered(nav))
             {
                 firstStop = nav;
             }
@@ -271,6 +271,13 @@ public abstract class Controllable : ProgressGameBase
 
     public void SetSelection(NavStop nav)
     {
+        if (nav != null && nav != CurrentNavStop)
+        {
+            m_lastNavStop = CurrentNavStop;
+            CurrentNavStop = nav;
+            nav.OnSelected();
+            OnNavstopChanged(nav, m_lastNavStop);
+        }
     }
 
     public virtual GameObject ActionUpdate()

@@ -66,6 +66,17 @@ public static class GameScenes
         return go;
     }
 
+    /// <summary> Makes the buttons under parent stops of the screen's controller navigation, in that order. </summary>
+    private static void NavStops(Controllable screen, GameObject parent, params string[] buttons)
+    {
+        foreach (string button in buttons)
+        {
+            NavStop stop = parent.FindChild(button).AddComponent<NavStop>();
+            stop.m_controllable = screen;
+            screen.AddNavStop(stop);
+        }
+    }
+
     /// <summary> A popup beside the main screen, hidden, with its Animator and the back button that closes it. </summary>
     private static T Popup<T>(GameObject root, string name, string backButton) where T : ProgressGamePopupBase
     {
@@ -108,12 +119,13 @@ public static class GameScenes
         dialog.m_backgroundBlur = Node(go, "BG Blur").AddComponent<UIButton>();
         dialog.m_messageLabel = Label(go, "Label Message");
         dialog.m_input = Label(go, "Input").gameObject.AddComponent<UIInput>();
-        dialog.m_okButton = Button(go, "Button OK").GetComponent<UIButton>();
+        dialog.m_okButton = Button(go, "ok").GetComponent<UIButton>();
         dialog.m_okLabel = Label(dialog.m_okButton.gameObject, "Label");
-        dialog.m_cancelButton = Button(go, "Button Cancel").GetComponent<UIButton>();
+        dialog.m_cancelButton = Button(go, "cancel").GetComponent<UIButton>();
         dialog.m_cancelLabel = Label(dialog.m_cancelButton.gameObject, "Label");
         dialog.m_okButton.onClick.Add(new EventDelegate(dialog, "OnOk"));
         dialog.m_cancelButton.onClick.Add(new EventDelegate(dialog, "OnCancel"));
+        NavStops(go.AddComponent<ControllableDialog>(), go, "ok", "cancel");
         return dialog;
     }
 
@@ -264,6 +276,15 @@ public static class GameScenes
         BuildLeaderboard(root);
         BuildAds(root, main);
         BuildTutorial(root, main);
+        Node(root, "GameController").AddComponent<GameController>();
+        ControllableMainScreen screen = main.AddComponent<ControllableMainScreen>();
+        foreach (ProgressController mine in main.GetComponentsInChildren<ProgressController>(true))
+        {
+            NavStops(screen, mine.gameObject, "Sprite Work", "Button_BuyProgressLevel");
+        }
+        NavStops(screen, main, "Button x1", "Button x10", "Button x100", "Button MAX", "Button Bonuses", "Button Claim Jumpers", "Button Upgrades",
+            "Button Miners", "Button Store", "Button Watch");
+        NavStops(screen, root.FindChild("ButtonUI"), "Button Stats");
     }
 
     /// <summary> The buy amount selector, the tutorial's hints with the copies of the buttons they point at, and their manager on the root. </summary>
@@ -326,6 +347,7 @@ public static class GameScenes
         reward.SetActive(false);
         Button(main, "Button Watch", "Watch Ad");
         SideButtonHookup.LinkButton<WatchAdController>(root, main, "Button Watch");
+        NavStops(popup.AddComponent<ControllableSideMenu>(), popup, "Button Watch", "Button No");
     }
 
     private static void BuildProfile(GameObject root)
@@ -345,8 +367,8 @@ public static class GameScenes
         Label(Button(popup, "Button Connect"), "SignInWithGoogle");
         Label(Button(popup, "Button Display Name"), "Label Display Button", "Change Name");
         Button(popup, "Send Feedback Button", "Send Feedback").AddComponent<SendData>();
-        Node(popup, "Slider Music").AddComponent<UISlider>();
-        Node(popup, "Slider Sound").AddComponent<UISlider>();
+        Node(Node(popup, "Music Control"), "Slider Music").AddComponent<UISlider>();
+        Node(Node(popup, "SFX Control"), "Slider Sound").AddComponent<UISlider>();
         Node(popup, "Notification Table").AddComponent<UITable>();
         Button(Node(popup, "DebugStuff"), "Email Debug", "Email Debug");
         GameObject ledger = Node(popup, "ScrollView Ledger Anchor");
@@ -355,8 +377,12 @@ public static class GameScenes
         names.AddComponent<UIScrollView>();
         Label(names, "Label Number Names");
         Label(names, "Label Number Values");
+        Button(ledger, "Button Ledger Back", "Back").SetActive(false);
+        NavStops(ledger.AddComponent<ControllableLedger>(), ledger, "Button Ledger Back");
         ledger.SetActive(false);
-        Button(popup, "Button Ledger Back", "Back").SetActive(false);
+        NavStops(popup.AddComponent<ControllableStats>(), popup, "Music Control", "SFX Control", "Button Connect", "Button Display Name",
+            "Button Leaderboard", "Button Ledger", "Button Save", "Button Load", "Button Noti Settings", "Send Feedback Button", "Button Reset Game",
+            "Button Profile Back");
         GameObject buttons = Node(root, "ButtonUI");
         Button(buttons, "Button Stats", "Profile").GetComponent<UIButton>().onClick.Add(new EventDelegate(stats, "ToggleGameObject"));
     }
@@ -428,6 +454,7 @@ public static class GameScenes
         GameObject buyAll = Button(popup, "Button Upgrade Buy", "Buy all");
         Label(buyAll, "Label Upgrade Cost");
         Label(buyAll, "Label Upgrade Denomination");
+        NavStops(popup.AddComponent<ControllableSideMenu>(), popup, "Button Upgrade Buy", "Button Upgrades Back");
         Button(popup, "Button Tab Cash", "Cash").GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate
         {
             upgrades.ChangeToList(false, investors);
@@ -443,6 +470,7 @@ public static class GameScenes
 
         ManagersController managers = Popup<ManagersController>(root, "popup_miners", "Button Miners Back");
         ScrollList(managers.gameObject, "ScrollView Managers", "Managers");
+        NavStops(managers.gameObject.AddComponent<ControllableSideMenu>(), managers.gameObject, "Button Miners Back");
         // The tutorial finds these two through the Locator, with their data, before they first open.
         upgrades.m_upgradeData = ProgressGameBase.GetUpgradesAsset();
         managers.m_managersData = ProgressGameBase.GetManagerAsset();
@@ -462,6 +490,7 @@ public static class GameScenes
         Button(popup, "Button Jump Claims", "Claim");
         Button(popup, "Button Claim No Reset", "Claim without reset").GetComponent<UIButton>().onClick.Add(new EventDelegate(claims, "OnBuyNoReset"));
         Button(popup, "Button Debug Reset", "Debug reset").AddComponent<DebugReset>();
+        NavStops(popup.AddComponent<ControllableSideMenu>(), popup, "Button Jump Claims", "Button Claim Jumpers Back");
         Button(main, "Button Claim Jumpers", "Claim Jumpers");
     }
 

@@ -54,6 +54,10 @@ namespace Firebase.Storage
 
         public Task DeleteAsync()
         {
+            if (!System.IO.File.Exists(File))
+            {
+                return Task.FromException(new StorageException("Object does not exist at location: " + m_path));
+            }
             System.IO.File.Delete(File);
             return Task.CompletedTask;
         }
