@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameUtils;
-using GameUtilities;
 
 public class DebugSetLevel : ProgressGameBase
 {

@@ -277,6 +277,7 @@ public static class GameScenes
         BuildAds(root, main);
         BuildTutorial(root, main);
         Node(root, "GameController").AddComponent<GameController>();
+        BuildEffects(root, main);
         ControllableMainScreen screen = main.AddComponent<ControllableMainScreen>();
         foreach (ProgressController mine in main.GetComponentsInChildren<ProgressController>(true))
         {
@@ -285,6 +286,51 @@ public static class GameScenes
         NavStops(screen, main, "Button x1", "Button x10", "Button x100", "Button MAX", "Button Bonuses", "Button Claim Jumpers", "Button Upgrades",
             "Button Miners", "Button Store", "Button Watch");
         NavStops(screen, root.FindChild("ButtonUI"), "Button Stats");
+    }
+
+    /// <summary>
+    /// The game camera with its post effects (the scene camera's picture, blurred while a popup is open), the tap bonus,
+    /// and the debug objects: a beam, Steam, the content stats and the progression simulation.
+    /// </summary>
+    private static void BuildEffects(GameObject root, GameObject main)
+    {
+        GameObject sceneCamera = Node(root, "Scene Camera");
+        sceneCamera.AddComponent<Camera>();
+        GameObject camera = Node(null, "Main Camera");
+        camera.AddComponent<Camera>();
+        PostEffectsController effects = camera.AddComponent<PostEffectsController>();
+        effects.m_postFx = new[]
+        {
+            new PostFX { m_name = "Scene", m_FxType = PostFX.FxType.Filter, m_camera = sceneCamera.GetComponent<Camera>(), m_divisors = new float[] { 1, 1, 1, 1, 2, 2, 1, 1, 2, 2 } },
+            new PostFX { m_name = "Blur", m_FxType = PostFX.FxType.Image, m_material = new Material(), m_divisors = new float[] { 2, 2, 4, 4, 8, 8, 1, 1, 8, 8 },
+                m_inputs = new[] { new PostFX.Input { m_type = PostFX.InputType.PostFX, m_name = "Scene" } } }
+        };
+        PostFXAnimateFloat blur = camera.AddComponent<PostFXAnimateFloat>();
+        blur.m_postEffectController = effects;
+        blur.m_postFXName = "Blur";
+        blur.m_uniformName = "_BlurAmount";
+        blur.m_from = 0f;
+        blur.m_to = 1f;
+        blur.duration = 0.3f;
+        blur.enabled = false;
+
+        GameObject tap = Button(main, "Button TapBonus", "Tap!");
+        Node(tap, "ChargeBot").AddComponent<ChargeBotController>();
+        tap.AddComponent<TapBonusController>();
+
+        GameObject debug = Node(root, "Debug");
+        GameObject beam = Node(debug, "Beam");
+        Node(beam, "Beam Mesh").AddComponent<MeshRenderer>();
+        BeamController beamController = beam.AddComponent<BeamController>();
+        beamController.m_particelSystem = Node(beam, "Particles").AddComponent<ParticleSystem>();
+        beamController.m_beamMaterial = new Material();
+        beamController.m_scaleCurveY = beamController.m_uvTileXExpand = beamController.m_uvTileXShrink = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        Node(debug, "Steam").AddComponent<Steam>();
+        ContentStats stats = Node(debug, "ContentStats").AddComponent<ContentStats>();
+        stats.m_profitSnapshot = new ProfitSnapshot();
+        GameObject planner = Node(debug, "Simulation Planner");
+        Label(planner, "progress label");
+        planner.AddComponent<SimulationControllerBase>();
     }
 
     /// <summary> The buy amount selector, the tutorial's hints with the copies of the buttons they point at, and their manager on the root. </summary>
@@ -370,7 +416,14 @@ public static class GameScenes
         Node(Node(popup, "Music Control"), "Slider Music").AddComponent<UISlider>();
         Node(Node(popup, "SFX Control"), "Slider Sound").AddComponent<UISlider>();
         Node(popup, "Notification Table").AddComponent<UITable>();
-        Button(Node(popup, "DebugStuff"), "Email Debug", "Email Debug");
+        GameObject debug = Node(popup, "DebugStuff");
+        GameObject email = Button(debug, "Email Debug", "Email Debug");
+        email.GetComponent<UIButton>().onClick.Add(new EventDelegate(email.AddComponent<LogCapture>(), "DoLogToFirebase"));
+        Button(debug, "Button Set Level", "Set level").AddComponent<DebugSetLevel>();
+        GameObject data = Node(debug, "Set Game Data");
+        Button(data, "SetBonus", "Set state fields");
+        Button(data, "SetLifeEarnings", "Set lifetime earnings");
+        data.AddComponent<SetGameData>();
         GameObject ledger = Node(popup, "ScrollView Ledger Anchor");
         GameObject names = Node(ledger, "ScrollView Number Names");
         names.AddComponent<UIPanel>();

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using Firebase.Storage;
+using GameUtils;
 using UnityEngine;
 
 public class LogCapture : ProgressGameBase

@@ -67,7 +67,7 @@ public class PostFX
 
 	public enum BufOpt
 	{
-		DpiBellow350 = 0,
+		DpiBelow350 = 0,
 		DpiAbove350 = 1,
 		MemLE256 = 2,
 		MemG256 = 3,
@@ -83,7 +83,7 @@ public class PostFX
 
 	public enum FxType
 	{
-		Scene = 0,
+		Filter = 0,
 		Image = 1
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MemoryUtils;
 
 /// <summary>
 /// Asset holding profit breakdown snapshots, one MineEntry per saved snapshot.

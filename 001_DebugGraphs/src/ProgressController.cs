@@ -31,6 +31,8 @@ public class ProgressController : ProgressGameBase
         /// <summary> What is left of the cost of a level after the cost upgrades. </summary>
         public double m_costBonus = 1.0;
         public double m_profitPerSec;
+        /// <summary> What the levels still to buy up to the mine's last unlock step cost; 0 once it is reached. </summary>
+        public double m_fundsLeft;
         [NonSerialized]
         public MineConfigModel m_config;
         private ProgressGameBase.State m_state;
@@ -82,6 +84,29 @@ public class ProgressController : ProgressGameBase
                 m_state.m_lastUnlockPerID[m_progressId] = ++earned;
             }
             UpdateProfitPerSec();
+        }
+
+        private double LastUnlockLevel()
+        {
+            return m_unlocks != null && m_unlocks.AssetData.Count > 0 ? m_unlocks.AssetData[m_unlocks.AssetData.Count - 1].m_level : m_numberOwned;
+        }
+
+        /// <summary> The share, 0 to 1, of the levels up to the mine's last unlock step that it owns. </summary>
+        public double TotalProgress()
+        {
+            double last = LastUnlockLevel();
+            return last <= 0 ? 1 : Math.Min(1, m_numberOwned / last);
+        }
+
+        public void UpdateFundsLeft()
+        {
+            m_fundsLeft = Cost(Math.Max(0, LastUnlockLevel() - m_numberOwned));
+        }
+
+        /// <summary> The public fields as one tab-separated line, after a line of their names when asked. </summary>
+        public string CreateTSVEntry(bool writeHeader)
+        {
+            return (writeHeader ? Tile.GetTSVRowHeader<PCState>(Tile.s_exclusions) : "") + Tile.CreateTSVEntry(this, Tile.s_exclusions);
         }
 
         public double CycleSeconds()
@@ -192,12 +217,6 @@ public class ProgressController : ProgressGameBase
             double earned = cycles * ProfitPerCycle();
             m_state.Earn(earned);
             return earned;
-        }
-
-        /// <summary> How far the current work cycle is, 0 to 1. </summary>
-        public double TotalProgress()
-        {
-            return m_running ? 1.0 - m_secondsToComplete / CycleSeconds() : 0.0;
         }
     }
 

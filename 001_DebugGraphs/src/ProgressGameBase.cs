@@ -172,6 +172,49 @@ public class ProgressGameBase : MonoBehaviour
             }
         }
 
+        /// <summary>
+        /// Completion, 0 to 1, as CalculateProgress works it out: of the mines' unlock steps, of each kind of upgrade, and
+        /// of those four together; and the investors owned.
+        /// </summary>
+        public double m_unlockProgress;
+        public double m_upgradeProgress;
+        public double m_managerUpgradeProgress;
+        public double m_investorUpgradeProgress;
+        public double m_totalUpgradeProgress;
+        public double m_investorProgress;
+        /// <summary> What CostOfAllMines came to last. </summary>
+        public static double s_costOfAllMines;
+
+        public void CalculateProgress()
+        {
+            int earned = 0, steps = 0, mineEarned;
+            foreach (ProgressController.PCState mine in m_progressControllerState.Values)
+            {
+                m_lastUnlockPerID.TryGetValue(mine.m_progressId, out mineEarned);
+                earned += mineEarned;
+                steps += GetUnlockAsset(mine.m_progressId).AssetData.Count;
+                mine.UpdateFundsLeft();
+            }
+            m_unlockProgress = steps == 0 ? 0 : (double)earned / steps;
+            m_upgradeProgress = BoughtShare(GetUpgradesAsset());
+            m_managerUpgradeProgress = BoughtShare(GetManagerAsset());
+            m_investorUpgradeProgress = BoughtShare(GetInvestorAsset());
+            m_totalUpgradeProgress = (m_unlockProgress + m_upgradeProgress + m_managerUpgradeProgress + m_investorUpgradeProgress) / 4;
+            m_investorProgress = m_investorsSci;
+        }
+
+        private double BoughtShare(AssetUpgrades upgrades)
+        {
+            return upgrades.AssetData.Count == 0 ? 0 : (double)upgrades.AssetData.Count(upgrade => GetIsUpgradeUnlocked(upgrade.m_type, upgrade.m_uniqueId)) / upgrades.AssetData.Count;
+        }
+
+        /// <summary> What the mines' levels up to their last unlock steps still cost, as CalculateProgress found. </summary>
+        public static double CostOfAllMines(State state)
+        {
+            s_costOfAllMines = state.m_progressControllerState.Values.Sum(mine => mine.m_fundsLeft);
+            return s_costOfAllMines;
+        }
+
         /// <summary> The numbers are those of the competition's current week. </summary>
         public bool InSync()
         {
@@ -318,6 +361,16 @@ public class ProgressGameBase : MonoBehaviour
     public static void PrettyPrintTimeDuration(TimeSpan ts, ref System.Text.StringBuilder sb)
     {
         sb.Append((int)ts.TotalHours).Append("h:").Append(ts.Minutes).Append("m:").Append(ts.Seconds).Append('s');
+    }
+
+    /// <summary> The content the progression simulation runs on. </summary>
+    public static ContentStats s_contentStats;
+
+    /// <summary> The device, at the head of a log capture. </summary>
+    public static string PrintDeviceInfo()
+    {
+        return "Model: " + SystemInfo.deviceModel + "\nPlatform: " + Application.platform + "\nGraphics memory: " + SystemInfo.graphicsMemorySize
+            + " MB\nScreen: " + Screen.width + "x" + Screen.height + " at " + Screen.dpi + " dpi";
     }
 
     /// <summary> The end-of-week test runs (saving stops); the leaderboard's week countdown runs. </summary>

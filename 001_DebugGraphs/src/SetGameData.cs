@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using GameUtils;
-using GameUtilities;
 
 public class SetGameData : ProgressGameBase
 {

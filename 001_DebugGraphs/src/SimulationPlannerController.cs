@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using MemoryUtils;
 using System.Threading;
 using System.Collections.Generic;
 using GameUtils;
@@ -281,11 +280,7 @@ public class SimulationControllerBase : ProgressGameBase
 		Locator.Instance.Register( stats );
 	}
 	
-	/// <summary>
-	/// This menu entry reuses the label "StartSimulation", so it appears under the same name as
-	/// StartSimulation's entry.
-	/// </summary>
-	[ContextMenu( "StartSimulation" )]
+	[ContextMenu( "StopSimulation" )]
 	public void StopSimulation()
 	{
 		// Only requests a stop; the loop in DoSimulation checks this flag once per step, so the
@@ -419,6 +414,7 @@ public class SimulationControllerBase : ProgressGameBase
 		
 		// Get the final state
 		UpdateProgress( current );
+		DisplayProgress();
 		
 		// Cleared on exit so the next run is not stopped as soon as it begins.
 		m_abortSimulation = false;

@@ -126,8 +126,27 @@ namespace UnityEngine
     /// <summary> Keeps the values a shader would read; draws nothing. </summary>
     public class Material : Object
     {
+        Dictionary<int, object> m_values = new Dictionary<int, object>();
+
         public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
         public Vector2 mainTextureOffset { get; set; }
+        public Texture mainTexture { get; set; }
+
+        /// <summary> A copy has values of its own. </summary>
+        internal Material Copy()
+        {
+            var copy = (Material)MemberwiseClone();
+            copy.m_values = new Dictionary<int, object>(m_values);
+            return copy;
+        }
+
+        public void SetTexture(int nameID, Texture value) { m_values[nameID] = value; }
+        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
+        public Texture GetTexture(string name) { object value; return m_values.TryGetValue(Shader.PropertyToID(name), out value) ? value as Texture : null; }
+        public void SetColor(string name, Color value) { m_values[Shader.PropertyToID(name)] = value; }
+        public void SetFloat(string name, float value) { m_values[Shader.PropertyToID(name)] = value; }
+        public float GetFloat(string name) { object value; return m_values.TryGetValue(Shader.PropertyToID(name), out value) ? (float)value : 0f; }
+        public void SetTextureOffset(string name, Vector2 value) { m_values[Shader.PropertyToID(name + "_ST")] = value; }
     }
 
     /// <summary> Draws nothing: alive for its duration after Play. </summary>
@@ -149,6 +168,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        public Material material { get; set; }
     }
 
     /// <summary> Nothing collides here: it keeps whether it is enabled. </summary>

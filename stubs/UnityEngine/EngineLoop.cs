@@ -78,6 +78,7 @@ namespace UnityEngine
                 b.m_coroutines.RemoveAll(co => co.m_done);
             }
             SendAll("LateUpdate");
+            Camera.RenderAll();
             foreach (var pending in s_pendingDestroy.ToArray())
             {
                 if (pending.Value <= Time.time)

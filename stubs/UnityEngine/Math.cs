@@ -17,6 +17,22 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+        /// <summary> Smooth 2D gradient noise in 0..1: the same point always gives the same value. </summary>
+        public static float PerlinNoise(float x, float y)
+        {
+            int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
+            float fx = x - x0, fy = y - y0;
+            Func<int, int, float> dot = (ix, iy) =>
+            {
+                double angle = ((ix * 374761393 + iy * 668265263) * 1274126177 & 0xffff) / 65536.0 * 2 * Math.PI;
+                return (float)(Math.Cos(angle) * (x - ix) + Math.Sin(angle) * (y - iy));
+            };
+            Func<float, float> fade = t => t * t * (3 - 2 * t);
+            float top = Lerp(dot(x0, y0), dot(x0 + 1, y0), fade(fx));
+            float bottom = Lerp(dot(x0, y0 + 1), dot(x0 + 1, y0 + 1), fade(fx));
+            return Clamp01(0.5f + Lerp(top, bottom, fade(fy)) * 0.7f);
+        }
     }
 
     public class Random

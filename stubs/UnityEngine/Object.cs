@@ -96,7 +96,7 @@ namespace UnityEngine
             }
             if (source == null)
             {
-                Object copy = (Object)original.MemberwiseClone();
+                Object copy = original is Material ? ((Material)original).Copy() : (Object)original.MemberwiseClone();
                 copy.m_name = original.name + "(Clone)";
                 return copy;
             }

@@ -27,23 +27,16 @@ namespace UnityEngine
             get { return 1920; }
         }
 
-        public static float dpi
-        {
-            get { return 420f; }
-        }
+        /// <summary> A device's own; a test may set it. </summary>
+        public static float dpi { get; set; } = 420f;
     }
 
     public class SystemInfo
     {
-        public static string deviceModel
-        {
-            get { return "Desktop stand-in"; }
-        }
+        /// <summary> A device's own; a test may set them. </summary>
+        public static string deviceModel { get; set; } = "Desktop stand-in";
 
-        public static int graphicsMemorySize
-        {
-            get { return 1024; }
-        }
+        public static int graphicsMemorySize { get; set; } = 1024;
     }
 
     /// <summary> The engine's built-in layers and the project's own. </summary>

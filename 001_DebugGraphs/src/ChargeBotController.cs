@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary> The charge bot under the tap-bonus button; the button's TapBonusController finds it. </summary>
+public class ChargeBotController : MonoBehaviour
+{
+}
