@@ -164,7 +164,7 @@ namespace UnityEngine
         public static void Reset()
         {
             // What a script makes as it goes (OnDisable finding the services anew) goes too.
-            while (s_objects.Exists(go => go.transform.parent == null))
+            for (int pass = 0; pass < 3 && s_objects.Exists(go => go.transform.parent == null); pass++)
             {
                 foreach (var go in s_objects.ToArray())
                 {
