@@ -17,6 +17,7 @@ public class EarningsCard : MonoBehaviour
     private static int s_playerIndex = -1;
     private int m_index;
     private float m_onlineUntil = -1f;
+    private GameObject m_onlineSprite;
 
     /// <summary> 1 for the top of the board. </summary>
     public int Rank
@@ -42,6 +43,11 @@ public class EarningsCard : MonoBehaviour
     public void SetIndex(int index)
     {
         m_index = index;
+    }
+
+    void Awake()
+    {
+        m_onlineSprite = gameObject.FindChild("Sprite Online");
     }
 
     private UILabel Label(string name)
@@ -71,7 +77,7 @@ public class EarningsCard : MonoBehaviour
     public void StartOnlineTimer()
     {
         m_onlineUntil = Time.realtimeSinceStartup + m_onlineSeconds;
-        gameObject.FindChild("Sprite Online").SetActive(true);
+        m_onlineSprite.SetActive(true);
     }
 
     private bool IsOnline
@@ -81,9 +87,9 @@ public class EarningsCard : MonoBehaviour
 
     void Update()
     {
-        if (!IsOnline)
+        if (!IsOnline && m_onlineSprite.activeSelf)
         {
-            gameObject.FindChild("Sprite Online").SetActive(false);
+            m_onlineSprite.SetActive(false);
         }
     }
 

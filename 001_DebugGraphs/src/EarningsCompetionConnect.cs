@@ -150,17 +150,18 @@ public class EarningsCompetionConnect : MonoBehaviour
     {
         GooglePlayLogin login = Locator.Instance.Locate<GooglePlayLogin>();
         ProgressGameBase.State state = ProgressGameBase.s_gameState;
+        int bucket = EarningsBucket;
         BoardEntry entry = new BoardEntry();
         entry.m_userId = login.UserId;
         entry.m_displayName = string.IsNullOrEmpty(state.m_displayName) ? login.DisplayName : state.m_displayName;
         entry.m_score = EarningsScore;
-        entry.m_bucket = EarningsBucket;
+        entry.m_bucket = bucket;
         entry.m_pps = ProgressGameBase.State.TotalProfitPerSec(state);
         entry.m_startOfWeekEarnings = StartOfWeekEarnings;
         entry.m_weeklyEarnings = state.WeeklyEarnings;
         entry.m_lifetimeEarnings = state.m_lifetimeEarnings;
         entry.m_purchBonus = state.m_purchasedProfitBonus;
         entry.m_resets = (long)state.m_resets;
-        Locator.Instance.Locate<DatabaseController>().SetBoardEntry(EarningsBucket, s_weekOfYear, entry);
+        Locator.Instance.Locate<DatabaseController>().SetBoardEntry(bucket, s_weekOfYear, entry);
     }
 }

@@ -397,11 +397,11 @@ public class ProgressGameBase : MonoBehaviour
     /// <summary> How long, at this profit, until the weekly earnings reach the score of the next place up. </summary>
     public static string TimeToOvertakeString(int place, double nextPlaceScore, double startOfWeekEarnings, double weeklyEarnings, double profitPerSec, bool shortFormat)
     {
-        double seconds = (nextPlaceScore / 100 * startOfWeekEarnings - weeklyEarnings) / profitPerSec;
         if (place <= 0)
         {
             return "In the lead!";
         }
+        double seconds = (nextPlaceScore / 100 * startOfWeekEarnings - weeklyEarnings) / profitPerSec;
         return startOfWeekEarnings <= 0 || profitPerSec <= 0 ? "--" : seconds <= 0 ? "Overtaking!" : CountdownTimeDHMS(seconds);
     }
 

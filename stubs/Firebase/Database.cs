@@ -243,15 +243,15 @@ namespace Firebase.Database
         List<KeyValuePair<string, string>> Children(Query query)
         {
             var children = Read(query.m_path) as Dictionary<string, object> ?? new Dictionary<string, object>();
-            Func<KeyValuePair<string, object>, object> orderValue = child =>
+            var ordered = children.Select(c =>
             {
-                var dict = child.Value as Dictionary<string, object>;
+                var dict = c.Value as Dictionary<string, object>;
                 object value = null;
-                return query.m_orderBy == null ? null : dict != null && dict.TryGetValue(query.m_orderBy, out value) ? value : null;
-            };
-            return children.OrderBy(c => orderValue(c) == null ? 0 : orderValue(c) is string ? 2 : 1)
-                .ThenBy(c => orderValue(c) is long || orderValue(c) is double ? Convert.ToDouble(orderValue(c)) : 0)
-                .ThenBy(c => orderValue(c) as string, StringComparer.Ordinal)
+                return new { c.Key, c.Value, Order = query.m_orderBy != null && dict != null && dict.TryGetValue(query.m_orderBy, out value) ? value : null };
+            });
+            return ordered.OrderBy(c => c.Order == null ? 0 : c.Order is string ? 2 : 1)
+                .ThenBy(c => c.Order is long || c.Order is double ? Convert.ToDouble(c.Order) : 0)
+                .ThenBy(c => c.Order as string, StringComparer.Ordinal)
                 .ThenBy(c => c.Key, StringComparer.Ordinal)
                 .Select(c => new KeyValuePair<string, string>(c.Key, JsonSerializer.Serialize(c.Value))).ToList();
         }
