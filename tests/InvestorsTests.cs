@@ -107,6 +107,21 @@ public class InvestorsTests : EngineTest
     }
 
     [Fact]
+    public void TheCountdownFallsAsTheMinesEarn()
+    {
+        StartGame();
+        double needed = 1e13 * Math.Pow(1.001 / (0.02 * 150), 2);
+        State.m_sessionEarnings = State.m_lifetimeEarnings = needed - 3661.5 * 5;
+        State.m_progressControllerState["0"].m_autoRestart = true;
+        OpenClaims();
+        Assert.Equal("1h 1m 1s", Find("Label Progress Claims Value").GetComponent<UILabel>().text);
+        Tap("Button Claim Jumpers Back");
+        EngineLoop.Run(2.2f);
+        OpenClaims();
+        Assert.Equal("1h 0m 59s", Find("Label Progress Claims Value").GetComponent<UILabel>().text);
+    }
+
+    [Fact]
     public void SaveVersionFixUpRunsOnce()
     {
         StartGame();

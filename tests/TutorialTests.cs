@@ -81,6 +81,18 @@ public class TutorialTests : EngineTest
     }
 
     [Fact]
+    public void TheClaimJumpersHintOpensOnceTheSessionHasEarnedEnough()
+    {
+        RestartAtStage(7, 0);
+        State.m_sessionEarnings = State.m_lifetimeEarnings = 1.1e12;
+        EngineLoop.Run(0.4f);
+        Assert.False(Shown("Tutorial07-ClaimJumpers"));
+        State.Earn(0.02e12);
+        EngineLoop.Run(0.4f);
+        Assert.True(Shown("Tutorial07-ClaimJumpers"));
+    }
+
+    [Fact]
     public void TheBuyAmountHintClosesWhenTheAmountChanges()
     {
         StartGame();

@@ -43,6 +43,25 @@ public class UpgradesTests : EngineTest
     }
 
     [Fact]
+    public void AnInvestorUpgradeRowSpendsInvestors()
+    {
+        StartGame();
+        State.Investors = 60;
+        Tap("Button Upgrades");
+        Tap("Button Tab Investors");
+        UpgradeItem[] rows = Rows("ScrollView Investor Upgrades");
+        Assert.Equal(3, rows.Length);
+
+        Buy(rows[2]);
+        Assert.Equal(60, State.Investors);
+        Buy(rows[0]);
+        Assert.Equal(50, State.Investors);
+        Assert.Equal(3, Mine("1").m_profitBonus);
+        Assert.True(State.GetIsUpgradeUnlocked(UpgradeModel.UpgradeModelType.Investor, "i0"));
+        Assert.Equal(2, Rows("ScrollView Investor Upgrades").Length);
+    }
+
+    [Fact]
     public void BuyAllStopsAtTheFirstUnaffordableAndChargesTheSumOnce()
     {
         StartGame();

@@ -276,9 +276,9 @@ public class InvestorsController : ProgressGamePopupBase
 		double num4 = 1.0 - num3;
 		float num5 = ConvertToSliderProgress(num, maxMultiple);
 		double num6 = 0.0;
-		double num7 = FundsToXMultiplier(kMinMultiple);
+		double num7 = FundsToXMultiplier(kMinMultiple) - s_gameState.m_lifetimeEarnings;
 		// The claim is offered once the multiple reaches 1.001, when a debug offset is active, or
-		// once session earnings pass the funds that yield that multiple.
+		// once session earnings pass the session earnings that yield that multiple.
 		if (num >= kMinMultiple || s_sessionDbgOffset > 0.0 || s_gameState.SessionEarnings > num7)
 		{
 			buttonFill = (float)num5;

@@ -238,6 +238,16 @@ public class UpgradesController : ProgressGamePopupBase
 
     public void FillInInvestorUpgradesList()
     {
+        if (m_upgradePrefab == null)
+            m_upgradePrefab = Resources.Load("prefab_UpgradeItem");
+
+        List<UpgradeItem> added = ProgressGameBase.FillInList(m_listLength, m_investorUpgradesData, ref m_lastInvestorUpgradeAdded, m_investorUpgradesGrid, m_upgradePrefab, ProgressGameBase.UpgradeCurrency.Investors, ProgressGameBase.UpgradeType.Upgrade);
+
+        foreach (UpgradeItem ui in added)
+        {
+            if (ui.m_buyButton.onClick.Find(ed => ed.methodName == "RefreshEZUpgradeButton") == null)
+                ui.m_buyButton.onClick.Add(new EventDelegate(this, "RefreshEZUpgradeButton"));
+        }
     }
 
     /// <summary>
