@@ -132,6 +132,23 @@ public class LeaderboardTests : EngineTest
     }
 
     [Fact]
+    public void SigningOutLeavesTheOtherPlayersEntries()
+    {
+        StartGame();
+        State.m_lifetimeEarnings = 5e12;
+        RestartBoughtIn();
+        Post("a", 50);
+        Tap("Button Stats");
+        EngineLoop.RunFrame();
+        Tap("Button Connect");
+        Tap("Button Connect");
+        Assert.Null(PlayerId);
+        Locator.Instance.Locate<EarningsCompetionConnect>().StartLeaderboard(null);
+        Frames(2);
+        Assert.NotNull(Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("leaderboard/0/" + Week + "/a").GetValueAsync().Result.Value);
+    }
+
+    [Fact]
     public void TheWeeksEndCommitsTheRankOnceAndShowsTheSummary()
     {
         StartGame();

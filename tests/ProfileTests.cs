@@ -66,6 +66,12 @@ public class ProfileTests : EngineTest
         OpenProfileSignedIn();
         Assert.Equal(Environment.UserName, Find("Label Display Name Value").GetComponent<UILabel>().text);
         Tap("Button Display Name");
+        Assert.Equal("Set Display Name", Dialog("Multiplayer Settings").m_input.GetComponent<UILabel>().text);
+        Answer("Multiplayer Settings");
+        Assert.DoesNotContain(Find("UI Root").GetComponentsInChildren<DialogController>(), dialog => dialog.m_messageLabel.text.StartsWith("Confirm"));
+        Assert.Equal(3, State.m_nameChangesLeft);
+
+        Tap("Button Display Name");
         Dialog("Multiplayer Settings").m_input.value = "damn Digger";
         Answer("Multiplayer Settings");
         Answer("Confirm your name change");

@@ -74,7 +74,7 @@ public class DialogController : ProgressGameBase
         return Show(Open("prefab_Dialog", message, okText, null, onExit, timeout), onShow);
     }
 
-    /// <summary> The exit callback gets the text typed; the prompt is shown in the field to start with. </summary>
+    /// <summary> The exit callback gets the text typed; the field starts empty, with the prompt as its default text. </summary>
     public static DialogController ShowInputDialog(string title, string prompt, string okText, string cancelText, OnInputExitCallback onExit, OnShowCallback onShow = null)
     {
         DialogController dialog = null;
@@ -83,7 +83,7 @@ public class DialogController : ProgressGameBase
             onExit(choice, dialog.m_input.value, controller);
         }, 0);
         dialog.m_input.gameObject.SetActive(true);
-        dialog.m_input.value = prompt;
+        dialog.m_input.defaultText = prompt;
         return Show(dialog, onShow);
     }
 

@@ -146,9 +146,14 @@ public class EarningsCompetionConnect : MonoBehaviour
         state.m_weekOfYear = s_weekOfYear;
     }
 
+    /// <summary> Writes the player's entry; none while no user is signed in. </summary>
     private void WriteEntry()
     {
         GooglePlayLogin login = Locator.Instance.Locate<GooglePlayLogin>();
+        if (login.UserId == null)
+        {
+            return;
+        }
         ProgressGameBase.State state = ProgressGameBase.s_gameState;
         int bucket = EarningsBucket;
         BoardEntry entry = new BoardEntry();

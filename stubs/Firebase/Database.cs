@@ -88,8 +88,13 @@ namespace Firebase.Database
         {
         }
 
+        /// <summary> A null path is refused, as the real database refuses it. </summary>
         public DatabaseReference Child(string pathString)
         {
+            if (pathString == null)
+            {
+                throw new ArgumentNullException("pathString");
+            }
             return new DatabaseReference(m_db, m_path.Length == 0 ? pathString : m_path + "/" + pathString);
         }
 

@@ -10,7 +10,30 @@ public class UIInput : MonoBehaviour
         NewLine
     }
 
-    public string value { get; set; } = "";
+    string mValue = "";
+    string mDefaultText = "";
+
+    /// <summary> The text typed; the field's label shows it, or the default text while it is empty. </summary>
+    public string value
+    {
+        get { return mValue; }
+        set { mValue = value ?? ""; UpdateLabel(); }
+    }
+
+    public string defaultText
+    {
+        get { return mDefaultText; }
+        set { mDefaultText = value ?? ""; UpdateLabel(); }
+    }
+
+    void UpdateLabel()
+    {
+        UILabel label = GetComponent<UILabel>();
+        if (label != null)
+        {
+            label.text = mValue.Length > 0 ? mValue : mDefaultText;
+        }
+    }
     public int characterLimit = 0;
     public OnReturnKey onReturnKey = OnReturnKey.Default;
 }
