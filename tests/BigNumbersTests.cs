@@ -1,3 +1,4 @@
+using System;
 using GameUtils;
 using Xunit;
 
@@ -48,5 +49,29 @@ public class BigNumbersTests
         Scienmetic.opSub(new Scienmetic(12000), new Scienmetic(5000000), ref difference);
         Assert.Equal(12000 - 5000000, difference.ToDecimal(), 6);
         Assert.True(difference.LessThanZero());
+    }
+
+    [Fact]
+    public void ChangedValuesReadBackAndFractionalPowersNormalize()
+    {
+        var parsed = new Scienmetic(5);
+        Assert.Equal(5, parsed.ToDecimal());
+        parsed.FromString("2E3");
+        Assert.Equal(2000, parsed.ToDecimal());
+
+        var truncated = new Scienmetic(123.456);
+        Assert.Equal(123.456, truncated.ToDecimal(), 9);
+        truncated.Truncate();
+        Assert.Equal(123, truncated.ToDecimal(), 9);
+
+        var copy = new Scienmetic(7);
+        Assert.Equal(7, copy.ToDecimal());
+        new Scienmetic(4200).CopyTo(ref copy);
+        Assert.Equal(4200, copy.ToDecimal(), 9);
+
+        var root = new Scienmetic();
+        Scienmetic.opPow(new Scienmetic(1000), 0.5, ref root);
+        Assert.Equal(1, root.m_exp);
+        Assert.Equal(Math.Sqrt(1000), root.ToDecimal(), 9);
     }
 }

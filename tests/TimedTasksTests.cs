@@ -73,13 +73,16 @@ public class TimedTasksTests : EngineTest
     [Fact]
     public void FinishTimerCallsBackAtOnce()
     {
-        var task = OneShot("finish", 10000);
+        var task = OneShot("finish", 100);
         m_scheduler.ScheduleTask(task);
         EngineLoop.RunFrame();
 
         m_scheduler.FinishTimer("finish");
         Assert.Equal(new[] { "finish:data" }, m_fired);
         Assert.True(task.Complete);
+        EngineLoop.Run(0.2f);
+        Assert.Single(m_fired);
+        Assert.Null(m_scheduler.GetTimer("finish"));
 
         m_scheduler.FinishTimer(OneShot("unknown", 10), true);
         Assert.Single(m_fired);

@@ -131,7 +131,7 @@ namespace GameUtils
                 {
                     continue;
                 }
-                else if (task.Canceled)
+                else if (task.Canceled || task.Complete)
                 {
                     removeList.Add(task.ID());
                     continue;

@@ -63,6 +63,7 @@ namespace GameUtils
 				// nothing. The exponent is not truncated here.
 				double.TryParse(split[0], out m_value);
 				double.TryParse(split[1], out m_exp);
+				m_didCalc = false;
 			}
 		}
 
@@ -116,10 +117,11 @@ namespace GameUtils
 			return m_decimal;
 		}
 
-		public void CopyTo(Scienmetic s)
+		public void CopyTo(ref Scienmetic s)
 		{
 			s.m_value = m_value;
 			s.m_exp = m_exp;
+			s.m_didCalc = false;
 		}
 
 		public bool IsZero()
@@ -178,6 +180,7 @@ namespace GameUtils
 			m_value *= val;
 			m_value = Math.Truncate(m_value);
 			m_value /= val;
+			m_didCalc = false;
 		}
 
 		public static void Lerp(Scienmetic s, Scienmetic e, double a, ref Scienmetic outVal)
@@ -404,10 +407,12 @@ namespace GameUtils
 		{
 			// Example (4, 2) squared: 16 becomes 1.6 with offset 1, and the exponent becomes 1 + 2
 			// × 2 = 5, giving 160000.
-			outVal.m_value = Math.Pow(v1.m_value, pow);
+			// A fractional exponent, as in 1000^0.5 = 10^1.5, moves its fraction into the mantissa.
+			double exp = v1.m_exp * (float)pow;
+			outVal.m_value = Math.Pow(v1.m_value, pow) * Math.Pow(10, exp - Math.Truncate(exp));
 			double back1sExpOffset = MoveBackto1sPlace(ref outVal.m_value);
 
-			outVal.m_exp = back1sExpOffset + v1.m_exp * (float)pow;
+			outVal.m_exp = back1sExpOffset + Math.Truncate(exp);
 			outVal.m_didCalc = false;
 		}
 
