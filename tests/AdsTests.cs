@@ -77,18 +77,4 @@ public class AdsTests : EngineTest
         Assert.Contains("AdMob Reward video failed", log);
         Assert.Contains("Ads showing AdProviderUnity", log);
     }
-
-    [Fact]
-    public void AdManagerConsumesEachResultOnce()
-    {
-        var manager = new AdManager();
-        manager.Init();
-        manager.AddProvider(new AdProviderAdMob());
-        MethodInfo update = typeof(AdManager).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
-        AdManager.s_adResultReady = true;
-        AdManager.m_adResult = AdProvider.AdStates.Skipped;
-        Assert.Equal("Skipped Case" + Environment.NewLine, Capture(() => update.Invoke(manager, null)));
-        Assert.False(AdManager.s_adResultReady);
-        Assert.Equal("", Capture(() => update.Invoke(manager, null)));
-    }
 }

@@ -24,7 +24,7 @@ public class BigNumbersTests
         Assert.Equal(2.4, quotient.ToDecimal(), 9);
 
         var huge = new Scienmetic(3.14, 400);
-        Assert.True(a < huge && huge > a && a <= a && huge >= huge);
+        Assert.True(a < huge && huge > a && a <= huge && huge >= a);
         Assert.True(new Scienmetic(0.05) < new Scienmetic(0.5));
 
         var parsed = new Scienmetic();

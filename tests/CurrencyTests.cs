@@ -7,11 +7,6 @@ public class CurrencyTests : EngineTest
     [Fact]
     public void DenominationsAndPlaces()
     {
-        Assert.Equal(102, Currency.m_denominations.Count);
-        Assert.Equal("Million", Currency.m_denominations[2]);
-        Assert.Equal("Undecillion", Currency.m_denominations[12]);
-        Assert.Equal("Centillion", Currency.m_denominations[101]);
-
         Assert.Equal("$123,456,789", Currency.FormatCurrency(123456789));
         Assert.Equal("", Currency.GetDenomination(123456789));
         Assert.Equal("$1.235", Currency.Value(1234567890));

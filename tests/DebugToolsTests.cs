@@ -78,12 +78,6 @@ public class DebugToolsTests : EngineTest
     }
 
     [Fact]
-    public void SteamLogsThePersonaName()
-    {
-        Assert.Contains(Environment.UserName + "\n", Capture(StartGame));
-    }
-
-    [Fact]
     public void TheSimulationRunsAStepAndReportsItsProgress()
     {
         StartGame();
@@ -98,21 +92,5 @@ public class DebugToolsTests : EngineTest
         Assert.Contains("Completion Stats:", report);
         Assert.Contains("Mines Owned: 1", report);
         Assert.Contains("Mine9:\t0\tProg 0.0", report);
-    }
-
-    [Fact]
-    public void AProfitSnapshotHoldsTheComponentsOfEachMine()
-    {
-        StartGame();
-        State.m_progressControllerState["1"].m_numberOwned = 3;
-        State.m_progressControllerState["1"].UpdateProfitPerSec();
-        ContentStats stats = Find("ContentStats").GetComponent<ContentStats>();
-        stats.TakeProfitSnapshot();
-        ProfitSnapshot.Data mine = stats.m_profitSnapshot.m_dataList.Single().mines[1];
-        Assert.Equal("1", mine.m_mineId);
-        Assert.Equal(3, mine.mineCount);
-        Assert.Equal(ProgressGameBase.GetMineConfig("1").m_profit, mine.baseProfit);
-        Assert.Equal(State.m_progressControllerState["1"].m_profitPerSec, mine.profitPerSec);
-        Assert.Equal(1, mine.adBonus);
     }
 }

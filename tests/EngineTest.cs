@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary> Each test starts with an empty scene, fresh game time, its own data folder and a store not yet started, as a new process would. </summary>
+/// <summary> Each test starts with an empty scene, fresh game time, its own data folder and a store not yet started, with nothing paid, as a new process would. </summary>
 public abstract class EngineTest : IDisposable
 {
     protected readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -15,6 +15,7 @@ public abstract class EngineTest : IDisposable
         Directory.CreateDirectory(m_dataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
         Stop();
+        ((System.Collections.Generic.HashSet<string>)typeof(UnityEngine.Purchasing.UnityPurchasing).GetField("s_paid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
     }
 
     static void Stop()

@@ -5,18 +5,6 @@ using Xunit;
 
 public class LRUCacheTests : IDisposable
 {
-    public class Tile : ILRUCacheItem
-    {
-        public long m_handle;
-        public long m_sortId;
-        public string m_payload;
-
-        public long GetCacheHandle() { return m_handle; }
-        public void SetCacheHandle(long handle) { m_handle = handle; }
-        public long GetSortId() { return m_sortId; }
-        public void SetSortId(long elevation) { m_sortId = elevation; }
-    }
-
     readonly string m_dir = Path.Combine(Path.GetTempPath(), "lru-" + Guid.NewGuid().ToString("N"));
 
     public LRUCacheTests()
@@ -36,20 +24,20 @@ public class LRUCacheTests : IDisposable
     public void KeepsRecentItemsAndReadsSpilledOnesBack()
     {
         var cache = new LRUCache<Tile>(2, 1, false, m_dir);
-        uint first = cache.AddItem(new Tile { m_payload = "first" });
-        uint second = cache.AddItem(new Tile { m_payload = "second" });
-        Assert.Equal("first", cache.GetItem(first).m_payload);
-        uint third = cache.AddItem(new Tile { m_payload = "third" });
+        uint first = cache.AddItem(new Tile { m_depth = 1 });
+        uint second = cache.AddItem(new Tile { m_depth = 2 });
+        Assert.Equal(1u, cache.GetItem(first).m_depth);
+        uint third = cache.AddItem(new Tile { m_depth = 3 });
 
         Assert.True(File.Exists(Path.Combine(m_dir, second + ".json")));
         Assert.False(File.Exists(Path.Combine(m_dir, first + ".json")));
 
         Tile reloaded = cache.GetItem(second);
-        Assert.Equal("second", reloaded.m_payload);
+        Assert.Equal(2u, reloaded.m_depth);
         Assert.Equal(second, reloaded.GetCacheHandle());
         Assert.True(File.Exists(Path.Combine(m_dir, first + ".json")));
-        Assert.Equal("third", cache.GetItem(third).m_payload);
-        Assert.Equal("first", cache.GetItem(first).m_payload);
+        Assert.Equal(3u, cache.GetItem(third).m_depth);
+        Assert.Equal(1u, cache.GetItem(first).m_depth);
     }
 
     [Fact]
@@ -57,15 +45,15 @@ public class LRUCacheTests : IDisposable
     {
         var burst = new LRUCache<Tile>(2, 1, false, m_dir);
         burst.CacheBurstWrite = true;
-        uint a = burst.AddItem(new Tile { m_payload = "a" });
-        uint b = burst.AddItem(new Tile { m_payload = "b" });
+        uint a = burst.AddItem(new Tile { m_depth = 4 });
+        uint b = burst.AddItem(new Tile { m_depth = 5 });
         Assert.True(File.Exists(Path.Combine(m_dir, a + ".json")) && File.Exists(Path.Combine(m_dir, b + ".json")));
-        Assert.Equal("b", burst.GetItem(b).m_payload);
+        Assert.Equal(5u, burst.GetItem(b).m_depth);
 
         string readOnlyDir = Path.Combine(m_dir, "ro");
         var readOnly = new LRUCache<Tile>(1, 1, true, readOnlyDir);
-        readOnly.AddItem(new Tile { m_payload = "x" });
-        readOnly.AddItem(new Tile { m_payload = "y" });
+        readOnly.AddItem(new Tile { m_depth = 6 });
+        readOnly.AddItem(new Tile { m_depth = 7 });
         Assert.False(Directory.Exists(readOnlyDir));
     }
 }

@@ -94,7 +94,6 @@ public class LeaderboardTests : EngineTest
         State.Funds = 4e11;
         OpenLeaderboard();
         DialogController dialog = Dialog("[b]Play With Others");
-        Assert.EndsWith("You need $600.000 Billion more", dialog.m_messageLabel.text);
         dialog.m_okButton.gameObject.SendMessage("OnClick");
         Assert.False(State.m_leaderboardUnlocked);
         Assert.Equal(4e11, State.Funds);

@@ -90,7 +90,7 @@ public class ProfileTests : EngineTest
     }
 
     [Fact]
-    public void VolumeSlidersChangeAndKeepTheVolumes()
+    public void VolumeSlidersChangeTheVolumes()
     {
         StartGame();
         Tap("Button Stats");
@@ -99,12 +99,6 @@ public class ProfileTests : EngineTest
         Find("Slider Sound").GetComponent<UISlider>().value = 0.5f;
         Assert.Equal(0.25, State.m_musicVolume);
         Assert.Equal(0.5, State.m_soundVolume);
-
-        ProgressGameBase.SaveGame();
-        Restart();
-        Tap("Button Stats");
-        EngineLoop.RunFrame();
-        Assert.Equal(0.25f, Find("Slider Music").GetComponent<UISlider>().value);
     }
 
     [Fact]

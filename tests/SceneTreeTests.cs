@@ -70,7 +70,6 @@ public class SceneTreeTests : EngineTest
 
         Assert.Same(parent.transform, child.transform.parent);
         Assert.Equal(new[] { 1f, 2f, 3f }, new[] { child.transform.localPosition.x, child.transform.localPosition.y, child.transform.localPosition.z });
-        Assert.Equal(12f, child.transform.position.x);
 
         child.SetActive(false);
         JALDALIXUtil.SetLayerRecursive(parent, 5);

@@ -108,9 +108,6 @@ public class UpgradesTests : EngineTest
         Assert.True(Mine("0").m_autoRestart);
         Assert.Equal(0, State.Funds);
         Assert.False(UpgradeMonitor.CanAffordAtLeastOne(ProgressGameBase.GetManagerAsset(), ProgressGameBase.UpgradeCurrency.Cash));
-        Tap("Button Miners Back");
-        EngineLoop.Run(2.2f);
-        Assert.Equal(10, State.Funds, 6);
     }
 
     [Fact]

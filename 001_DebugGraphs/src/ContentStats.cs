@@ -3,13 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// The game's content for the progression simulation (on the "ContentStats" debug object): the mines and their unlock
-/// steps; and snapshots of what each mine's profit is made of.
+/// steps.
 /// </summary>
 public class ContentStats : ProgressGameBase
 {
     public AssetMineConfig m_progressBars;
     public Dictionary<string, AssetUnlock> m_unlockDictionary = new Dictionary<string, AssetUnlock>();
-    public ProfitSnapshot m_profitSnapshot;
 
     public void SetupStatsData()
     {
@@ -19,20 +18,5 @@ public class ContentStats : ProgressGameBase
         {
             m_unlockDictionary[config.m_id] = GetUnlockAsset(config.m_id);
         }
-    }
-
-    /// <summary> Adds to m_profitSnapshot the profit components of each mine of the game now. </summary>
-    [ContextMenu("Profit Snapshot")]
-    public void TakeProfitSnapshot()
-    {
-        ProfitSnapshot.MineEntry entry = new ProfitSnapshot.MineEntry();
-        int index = 0;
-        foreach (ProgressController.PCState mine in s_gameState.m_progressControllerState.Values)
-        {
-            entry.mines[index].m_mineId = mine.m_progressId;
-            entry.mines[index++].Set(mine);
-        }
-        m_profitSnapshot.m_upgradesCount = s_gameState.m_upgradesUnlocked.Count;
-        m_profitSnapshot.m_dataList.Add(entry);
     }
 }

@@ -145,9 +145,8 @@ public class EarningsReportController : ProgressGamePopupBase
             double remainingCost = Math.Max(0, kBuyInCost-ProgressGameBase.s_gameState.Funds);
             string message = string.Format("[b]Play With Others!![-] \n" +
                 "Unlock the Leaderboard for a small fee of\n" + 
-                "[FE7003FF]{0}[-]{1}", 
-                Currency.FormatCurrency(kBuyInCost, true) + " " + Currency.GetDenomination(kBuyInCost),
-                remainingCost > 0 ? "\nYou need " + Currency.FormatCurrency(remainingCost, true) + " " + Currency.GetDenomination(remainingCost) + " more" : "");
+                "[FE7003FF]{0}[-]", 
+                Currency.FormatCurrency(kBuyInCost, true) + " " + Currency.GetDenomination(kBuyInCost));
 
             CurrencyDisplay currencyDisplay = Locator.Instance.Locate<CurrencyDisplay>();
             UIPanel cdPanel = currencyDisplay.GetComponent<UIPanel>();

@@ -326,8 +326,7 @@ public static class GameScenes
         beamController.m_beamMaterial = new Material();
         beamController.m_scaleCurveY = beamController.m_uvTileXExpand = beamController.m_uvTileXShrink = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         Node(debug, "Steam").AddComponent<Steam>();
-        ContentStats stats = Node(debug, "ContentStats").AddComponent<ContentStats>();
-        stats.m_profitSnapshot = new ProfitSnapshot();
+        Node(debug, "ContentStats").AddComponent<ContentStats>();
         GameObject planner = Node(debug, "Simulation Planner");
         Label(planner, "progress label");
         planner.AddComponent<SimulationControllerBase>();

@@ -279,7 +279,7 @@ namespace GameUtils
                 }
 
                 // Only public fields, no properties.
-                FieldInfo[] fieldInfo = type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+                FieldInfo[] fieldInfo = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 
                 foreach (FieldInfo info in fieldInfo)
                 {
