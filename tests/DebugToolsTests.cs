@@ -39,13 +39,18 @@ public class DebugToolsTests : EngineTest
     }
 
     [Fact]
-    public void SetLevelSetsTheEarningsAndTheClaimableInvestors()
+    public void AsInTheEditorSetLevelSetsTheEarningsThatTheGameReads()
     {
+        Environment.SetEnvironmentVariable("GAME_EDITOR", "1");
         StartGame();
+        Tap("Button Stats");
+        EngineLoop.RunFrame();
+        Assert.True(Find("DebugStuff").activeSelf);
         Enter("Button Set Level", "1e32");
-        Assert.Equal(1e32, State.m_lifetimeEarningsSci.ToDecimal(), 1e20);
-        Assert.Equal(1e32, State.m_sessionEarningsSci.ToDecimal(), 1e20);
-        Assert.Equal(InvestorsController.NewInvestorsClaimable(State), State.m_investorsSci);
+        Assert.Equal(1e32, State.m_lifetimeEarnings, 1e20);
+        Assert.Equal(1e32, State.SessionEarnings, 1e20);
+        Assert.Equal(Math.Floor(150 * Math.Sqrt(1e32 / 1e13)), State.Investors);
+        Assert.Equal("100.00 Nonillion", Find("Label Lifetime Earnings Value").GetComponent<UILabel>().text);
     }
 
     [Fact]

@@ -14,6 +14,7 @@ public abstract class EngineTest : IDisposable
     {
         Directory.CreateDirectory(m_dataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
+        Environment.SetEnvironmentVariable("GAME_EDITOR", null);
         Stop();
         ((System.Collections.Generic.HashSet<string>)typeof(UnityEngine.Purchasing.UnityPurchasing).GetField("s_paid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
     }

@@ -40,10 +40,22 @@ public class ProgressGameBase : MonoBehaviour
         public int m_version = Versions.GameState.CLAIM_RESET_FIXUP_0;
         public DateTime m_lastSaved;
         public double m_funds;
-        public double m_sessionEarnings;
         public Scienmetic m_sessionEarningsSci;
-        public double m_lifetimeEarnings;
         public Scienmetic m_lifetimeEarningsSci;
+
+        /// <summary> The session's earnings as a double: one value with m_sessionEarningsSci. </summary>
+        public double m_sessionEarnings
+        {
+            get { return m_sessionEarningsSci.ToDecimal(); }
+            set { m_sessionEarningsSci = new Scienmetic(value); }
+        }
+
+        /// <summary> The lifetime earnings as a double: one value with m_lifetimeEarningsSci. </summary>
+        public double m_lifetimeEarnings
+        {
+            get { return m_lifetimeEarningsSci.ToDecimal(); }
+            set { m_lifetimeEarningsSci = new Scienmetic(value); }
+        }
         public double m_lastWeekEndEarnings;
         public int m_storeCurrency;
         public Dictionary<string, ProgressController.PCState> m_progressControllerState = new Dictionary<string, ProgressController.PCState>();
@@ -286,7 +298,6 @@ public class ProgressGameBase : MonoBehaviour
             m_investorsSci += InvestorsController.NewInvestorsClaimable(this);
             m_investorBonus = InvestorsController.CalculateBonusPerentage(this);
             m_newInvestors = 0;
-            m_sessionEarnings = 0;
             m_sessionEarningsSci = new Scienmetic();
             if (doReset)
             {
@@ -315,8 +326,6 @@ public class ProgressGameBase : MonoBehaviour
         public void Earn(double amount)
         {
             m_funds += amount;
-            m_sessionEarnings += amount;
-            m_lifetimeEarnings += amount;
             m_sessionEarningsSci.opAdd(new Scienmetic(amount));
             m_lifetimeEarningsSci.opAdd(new Scienmetic(amount));
         }

@@ -9,9 +9,10 @@ namespace UnityEngine
 {
     public class Application
     {
+        /// <summary> True when GAME_EDITOR is 1: the game runs as in the engine's editor. </summary>
         public static bool isEditor
         {
-            get { return false; }
+            get { return Environment.GetEnvironmentVariable("GAME_EDITOR") == "1"; }
         }
 
         public static string identifier
