@@ -34,6 +34,7 @@ public class UIInput : MonoBehaviour
             label.text = mValue.Length > 0 ? mValue : mDefaultText;
         }
     }
+
     public int characterLimit = 0;
     public OnReturnKey onReturnKey = OnReturnKey.Default;
 }
