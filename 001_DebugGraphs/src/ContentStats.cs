@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The game's content for the progression simulation (on the "ContentStats" debug object): the mines and their unlock
