@@ -11,15 +11,12 @@ static class Program
 	static int Main(string[] args)
 	{
 		int[] numbers = new int[args.Length];
+		bool valid = args.Length > 0;
 		for (int i = 0; i < args.Length; i++)
 		{
-			if (!int.TryParse(args[i], out numbers[i]))
-			{
-				numbers = new int[0];
-				break;
-			}
+			valid &= int.TryParse(args[i], out numbers[i]);
 		}
-		if (numbers.Length == 0)
+		if (!valid)
 		{
 			Console.WriteLine("usage: dotnet run --project example -- NUMBER [NUMBER ...]");
 			return 1;
