@@ -22,7 +22,7 @@ static class Program
 			return 1;
 		}
 
-		ThreadManager workers = new ThreadManager(2, System.Threading.ThreadPriority.Normal);
+		ThreadManager workers = new ThreadManager(2, ThreadPriority.Normal);
 		int total = 0, done = 0;
 		workers.Start();
 		foreach (int n in numbers)
