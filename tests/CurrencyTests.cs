@@ -40,5 +40,20 @@ public class CurrencyTests : EngineTest
         Assert.False(counter.m_running);
         Assert.Equal("1,500", go.GetComponent<UILabel>().text);
         Assert.True(seen.Count > 3 && seen[1] != "1,500");
+
+        counter.m_countDirection = Counter.CountDirection.Reverse;
+        counter.m_counterStart = 200;
+        counter.StartCounting();
+        EngineLoop.Run(0.5f);
+        Assert.False(counter.m_running);
+        Assert.Equal("200", go.GetComponent<UILabel>().text);
+
+        counter.m_countDirection = Counter.CountDirection.Default;
+        counter.m_delay = 0.3;
+        counter.StartCounting();
+        EngineLoop.Run(0.45f);
+        Assert.True(counter.m_running);
+        EngineLoop.Run(0.3f);
+        Assert.Equal("1,500", go.GetComponent<UILabel>().text);
     }
 }

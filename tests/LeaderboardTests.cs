@@ -108,6 +108,7 @@ public class LeaderboardTests : EngineTest
         StartGame();
         State.m_lifetimeEarnings = 5e12;
         RestartBoughtIn();
+        State.m_bestRank = 0;
         Post("a", 50);
         OpenLeaderboard();
         Frames(2);
@@ -128,6 +129,17 @@ public class LeaderboardTests : EngineTest
         Assert.Equal(new[] { "b", PlayerId }, Board());
         Assert.Equal(2, State.m_lastRank);
         Assert.Equal(1, State.m_bestRank);
+
+        Post("c", 5);
+        Frames(2);
+        Assert.Equal(new[] { "b", "c", PlayerId }, Board());
+
+        Find("UI Root").GetComponentInChildren<EarningsReportController>().m_listLength = 2;
+        Post(PlayerId, 50);
+        Frames(2);
+        Post("d", 1);
+        Frames(2);
+        Assert.Equal(new[] { "b", PlayerId }, Board());
     }
 
     [Fact]

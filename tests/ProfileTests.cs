@@ -84,7 +84,6 @@ public class ProfileTests : EngineTest
         Dialog("Multiplayer Settings").m_input.value = "Digger";
         Answer("Multiplayer Settings");
         Answer("Confirm your name change");
-        Locator.Instance.Locate<StatsController>().SetupDisplayName();
         Assert.False(Find("Button Display Name").GetComponent<UIButton>().isEnabled);
         Assert.Equal("No Changes Left", Find("Label Display Button").GetComponent<UILabel>().text);
     }

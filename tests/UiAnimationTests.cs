@@ -79,16 +79,22 @@ public class UiAnimationTests : EngineTest
     [Fact]
     public void ScaleArcGoesUpThenBackDown()
     {
-        GameObject go = At("Arc", 0);
+        GameObject go = At("Arc", 0), other = At("Other", 0);
         var calls = new List<string>();
-        TweenExtensions.ScaleArc(new[] { go }, () => calls.Add("start"), () => calls.Add("zenith"), () => calls.Add("end"), 0f, 0.1f, 0.05f, 0.1f, 2f, 1f);
+        TweenExtensions.ScaleArc(new[] { go, other }, () => calls.Add("start"), () => calls.Add("zenith"), () => calls.Add("end"), 0f, 0.1f, 0.05f, 0.1f, 2f, 1f);
         float highest = 0f;
+        bool downRedrawn = true;
         for (int i = 0; i < 25; i++)
         {
             EngineLoop.Run(0.02f);
             highest = System.Math.Max(highest, go.transform.localScale.x);
+            if (calls.Count == 4)
+            {
+                downRedrawn &= go.GetComponent<UIInvalidate>().EnabledInvalidate && other.GetComponent<UIInvalidate>().EnabledInvalidate;
+            }
         }
-        Assert.Equal(new[] { "start", "zenith", "end" }, calls);
+        Assert.Equal(new[] { "start", "start", "zenith", "zenith", "end" }, calls);
+        Assert.True(downRedrawn);
         Assert.True(highest > 1.9f);
         Assert.Equal(1f, go.transform.localScale.x, 3);
     }
@@ -122,6 +128,10 @@ public class UiAnimationTests : EngineTest
         var scale = new GameObject("S").AddComponent<ScaleProbe>();
         scale.to = Vector3.one;
         scale.amplitude = 2f;
+        scale.At(0.1f);
+        Assert.Equal(new[] { 2.5f, 4f, 2f }, new[] { scale.value.x, scale.value.y, scale.value.z });
+        scale.setCurveAsScale = true;
+        scale.At(0.1f);
         scale.At(0.1f);
         Assert.Equal(new[] { 2.5f, 4f, 2f }, new[] { scale.value.x, scale.value.y, scale.value.z });
 

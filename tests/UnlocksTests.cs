@@ -63,6 +63,9 @@ public class UnlocksTests : EngineTest
         Assert.Equal("50", Text(coin, "Label NextUnlock"));
         Assert.Equal("ALL UNLOCKS ACQUIRED!", Text(panning, "Label Upgrade Amount"));
         Assert.Equal("5", Text(popup, "Label Total Bonuses Value"));
+        State.m_lastUnlockPerID["1"] = 6;
+        popup.GetComponent<UnlocksController>().UpdateUnlocksUI();
+        Assert.Equal("7", Text(popup, "Label Total Bonuses Value"));
         EngineLoop.RunFrame();
         Assert.Equal(0.15f, coin.GetComponentInChildren<UISprite>().fillAmount, 3);
     }

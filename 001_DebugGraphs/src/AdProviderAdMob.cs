@@ -56,6 +56,7 @@ public class AdProviderAdMob : IAdProvider
 
 		m_didShow = false;
 		m_loaded = false;
+		m_started = false;
 
 		AdRequest request = new AdRequest.Builder().Build();
 		RewardBasedVideoAd.Instance.LoadAd( request, adUnit );

@@ -55,16 +55,15 @@ public class BeamController : ProgressGameBase {
 
 	[ContextMenu("StartBeam")]
 	public void StartBeam(){
+		// The material is copied before the textures are assigned, so the source material asset
+		// is left as it is; every child renderer then gets the copy.
+		m_beamMaterial = (Material)Object.Instantiate(m_beamMaterial);
 		if (m_beamBaseTexture != null) {
 			m_beamMaterial.mainTexture = m_beamBaseTexture;
 		}
 		if (m_overlayTexture != null) {
 			m_beamMaterial.SetTexture("_SecondaryTex", m_overlayTexture);
 		}
-
-		// Textures are assigned on the shared material before it is copied, so the source material
-		// asset is modified too; every child renderer then gets the copy.
-		m_beamMaterial = (Material)Object.Instantiate(m_beamMaterial);
 
 		MeshRenderer[] mrs = this.gameObject.GetComponentsInChildren<MeshRenderer>();
 		foreach (MeshRenderer mr in mrs) {

@@ -92,7 +92,7 @@ public class Counter : ProgressGameBase {
 
 				// Clamped so the value never passes the target and deltaRatio reaches exactly 1 to
 				// end the loop.
-				deltaRatio = Math.Min (1.0, elapsed / m_durationSeconds);
+				deltaRatio = Math.Min (1.0, (elapsed - m_delay) / m_durationSeconds);
 
 				if( m_countStyle == CountStyle.EaseInEaseOut){
 					deltaRatio = curve.Evaluate((float)deltaRatio);
@@ -138,13 +138,13 @@ public class Counter : ProgressGameBase {
 				}
 
 				valueChanged = false;
-				if( deltaRatio >= 1.0){
+				// Reverse holds the progress in startRatio after the swap.
+				if( (m_countDirection == CountDirection.Reverse ? startRatio : deltaRatio) >= 1.0){
 					m_countingComplete = true;
 				}
 			}
 
-			// Elapsed time includes the delay, so progress jumps ahead by m_delay once counting
-			// begins.
+			// Elapsed time includes the delay, which is taken off before the progress is worked out.
 			elapsed += Time.deltaTime;
 			yield return 1;
 		}

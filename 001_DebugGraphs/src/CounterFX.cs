@@ -96,7 +96,7 @@ public class CounterFX : ProgressGameBase {
 		m_currentValuePlusValueToAdd = newAmount;
 		// A decrease yields zero to add, so no particles spawn.
 		m_valueToAdd = Math.Max(0, newAmount - oldAmount);
-		m_currentValue = 0;
+		m_currentValue = oldAmount;
 		m_collisionCount = 0;
 		// Spawning is armed after m_timeDelay seconds; the task is cancelled if the object is
 		// deactivated first.

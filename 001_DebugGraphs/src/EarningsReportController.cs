@@ -827,7 +827,7 @@ public class EarningsReportController : ProgressGamePopupBase
             if (rank > 0) // -1 means we don't exist yet
             {
             ProgressGameBase.s_gameState.m_lastRank = rank;
-                if (rank < ProgressGameBase.s_gameState.m_bestRank)
+                if (ProgressGameBase.s_gameState.m_bestRank <= 0 || rank < ProgressGameBase.s_gameState.m_bestRank)
                 {
                     ProgressGameBase.s_gameState.m_bestRank = rank;
                 }
@@ -975,6 +975,7 @@ public class EarningsReportController : ProgressGamePopupBase
                     m_cardCache.SetActive(false);
                 }
                 m_entryWindow.Remove(card);
+                m_idToCard.Remove(userId);
                 JALDALIXUtil.SetParentTransform(m_cardCache.transform, card.transform);
                 m_scoreBoardTable.repositionNow = true;
             }
@@ -1112,13 +1113,14 @@ public class EarningsReportController : ProgressGamePopupBase
                 if (m_entryWindow.Count > m_listLength)
                 {
                     m_entryWindow.Sort(new SortCard());
-                    List<EarningsCard> cull = m_entryWindow.GetRange(m_listLength - 1, m_entryWindow.Count - m_listLength);
-                    m_entryWindow.RemoveRange(m_listLength - 1, m_entryWindow.Count - m_listLength);
+                    List<EarningsCard> cull = m_entryWindow.GetRange(m_listLength, m_entryWindow.Count - m_listLength);
+                    m_entryWindow.RemoveRange(m_listLength, m_entryWindow.Count - m_listLength);
 
                     foreach (EarningsCard ec in cull)
                     {
                         if ( ec != null && ec.gameObject != null )
                         {
+                            m_idToCard.Remove(ec.m_entryData.m_userId);
                             if (m_cardCache == null)
                             {
                                 m_cardCache = new GameObject("CardCache");
@@ -1216,6 +1218,7 @@ public class EarningsReportController : ProgressGamePopupBase
         if ( m_cardCache != null && m_cardCache.transform.childCount > 0)
         {
             cardObj = m_cardCache.transform.GetChild(0).gameObject;
+            cardObj.SetActive(true);
         }
         else
         {

@@ -127,8 +127,8 @@ public class PostEffectsController : MonoBehaviour
 
     private void OnRenderImage(RenderTexture src, RenderTexture dest)
     {
-        // With no active pass this stays null and the blit reads from null instead of src.
-        RenderTexture lastRT = null;
+        // With no active pass this stays src, which is blitted on unchanged.
+        RenderTexture lastRT = src;
 
         for (int index = 0, count = m_postFx.Length; index < count; index++)
         {

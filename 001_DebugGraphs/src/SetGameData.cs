@@ -53,7 +53,7 @@ public class SetGameData : ProgressGameBase
                             }
                             else if(field.FieldType == typeof(double))
                             {
-                                double dbl = Convert.ToDouble(kv[1]);
+                                double dbl = Convert.ToDouble(kv[1], System.Globalization.CultureInfo.InvariantCulture);
                                 field.SetValue(s_gameState, dbl);
                                 ProgressGameBase.SaveGame();
                             }

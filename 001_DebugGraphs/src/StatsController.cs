@@ -484,7 +484,9 @@ public class StatsController : ProgressGamePopupBase {
                 });
         } else {
             DialogController.ShowDialog1Btn("Signed Out", "ok", null, null, 7);
-            m_playLogin.SignOut();
+            if (m_playLogin != null) {
+                m_playLogin.SignOut();
+            }
             OnLoggedOut();
         }
 
@@ -550,6 +552,7 @@ public class StatsController : ProgressGamePopupBase {
                                         // even if the app closes.
                                         ProgressGameBase.s_gameState.m_nameChangesLeft--;
                                         ProgressGameBase.SaveGame(true);
+                                        SetupDisplayName();
                                     }
                                 }, null, 0f);
                         }

@@ -173,8 +173,9 @@ public static class TweenExtensions
             }
             tween.AddOnFinished(() => {
                 // The null check guards against the tween already being destroyed by the time this
-                // callback runs.
-                if (tween != null)
+                // callback runs. Redraws stay on while another tween of this kind still runs here,
+                // such as one that onFinished has just started.
+                if (tween != null && !Array.Exists(go.GetComponents<T>(), t => t.enabled))
                 {
                     EnableUpdateEveryFrame(go, false);
                 }

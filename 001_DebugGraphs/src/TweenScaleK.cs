@@ -39,9 +39,8 @@ public class TweenScaleK : TweenScale
         }
         else
         {
-            // value.z here is the current scale's z, so it is multiplied by amplitude again on
-            // every update whenever amplitude is not 1.
-            value = new Vector3(scaleX, scaleY, value.z) * amplitude;
+            // value.z here is the current scale's z, which is kept as it is.
+            value = new Vector3(scaleX * amplitude, scaleY * amplitude, value.z);
         }
     }
 }

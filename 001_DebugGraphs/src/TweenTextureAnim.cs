@@ -25,12 +25,12 @@ public class TweenTextureAnim : UITweener
     {
         get
         {
-            // Returns the first material; an empty array throws.
-            return (m_material != null) ? m_material[0] : null;
+            // Returns the first material, or null when there is none.
+            return (m_material != null && m_material.Length > 0) ? m_material[0] : null;
         }
         set
         {
-            if (m_material == null) m_material = new Material[1];
+            if (m_material == null || m_material.Length == 0) m_material = new Material[1];
             m_material[0] = value;
         }
     }

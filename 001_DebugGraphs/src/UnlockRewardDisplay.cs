@@ -84,8 +84,7 @@ public class UnlockRewardDisplay : ProgressGameBase
         // Multiplier is shown as a whole number, e.g. 2.6 displays as "3".
         m_bonusMultiplier.text = unlock.m_multiplier.ToString("0");
 
-        // Reset so the finished callback can fire; the callback runs only while this count is
-        // zero.
+        // Counts the tweens still playing; the finished callback runs when the last one is done.
         m_tweenFinished = 0;
 
         m_onFinishedCallback = unlock.m_onFinished;
@@ -123,15 +122,16 @@ public class UnlockRewardDisplay : ProgressGameBase
             {
                 continue;
             }
+            m_tweenFinished++;
             t.enabled = true;
 
             t.ResetToBeginning();
-            // Every once-style tween gets the same handler, so the finished callback runs once per
-            // tween that completes, not once per popup.
+            // Every once-style tween gets the same handler, which counts it off, so the finished
+            // callback runs once per popup.
             t.SetOnFinished(new EventDelegate(
                 delegate()
                 {
-                    if(m_onFinishedCallback != null && m_tweenFinished == 0)
+                    if(--m_tweenFinished == 0 && m_onFinishedCallback != null)
                     {
                         m_onFinishedCallback();
                     }
@@ -163,8 +163,7 @@ public class UnlockRewardDisplay : ProgressGameBase
             {
                 continue;
             }
-            // Counts tweens started here; with any tween present the count stays above zero, so
-            // the finished callback is never called from this path.
+            // Counts tweens started here; each finished tween counts itself off.
             m_tweenFinished++;
             t.enabled = true;
 
@@ -174,7 +173,7 @@ public class UnlockRewardDisplay : ProgressGameBase
             t.SetOnFinished(new EventDelegate(
                 delegate()
                 {
-                    if(m_onFinishedCallback != null && m_tweenFinished == 0)
+                    if(--m_tweenFinished == 0 && m_onFinishedCallback != null)
                     {
                         m_onFinishedCallback();
                     }
@@ -216,7 +215,7 @@ public class UnlockRewardDisplay : ProgressGameBase
 
     public bool IsPlaying()
     {
-        // True only after DebugPlay has counted tweens; DisplayUnlock leaves this at zero.
+        // True while tweens started by DisplayUnlock or DebugPlay are still playing.
         return m_tweenFinished > 0;
     }
 }

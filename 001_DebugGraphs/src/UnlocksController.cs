@@ -122,7 +122,7 @@ public class UnlocksController : ProgressGamePopupBase
 			// Clamp to total possible unlocks, set to last value if maximum
 			var unlockIndex 		= Math.Min(count-1, totalLevels);
             // Maximum unlocked
-            int prevUnlockIndex = Math.Max(0, totalLevels-1);
+            int prevUnlockIndex = Math.Min(count-1, Math.Max(0, totalLevels-1));
 
             // Gets Maximum Unlock for this asset (total possible unlocks)
             var totalPossibleLevels = unlock.AssetData[count-1].m_level;

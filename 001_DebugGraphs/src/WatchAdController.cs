@@ -471,6 +471,7 @@ public class WatchAdController : ProgressGamePopupBase
                     break;
                 case AdProvider.AdStates.Closed:
                     Debug.Log("Closed Case");
+                    m_startedWatching = false;
                     break;
                 case AdProvider.AdStates.Failed:
                     HandleShowAdResult(AdProvider.AdStates.Failed);
@@ -678,6 +679,7 @@ public class WatchAdController : ProgressGamePopupBase
                             this.m_startedWatching = false;
                             if (!m_adProviders.First.Value.AdStarted)
                             {
+                                this.m_startedFetching = false;
                                 NextAdProvider();
                                 m_startAnAd = true;
                             }
