@@ -26,6 +26,9 @@ public class BigNumbersTests
         var huge = new Scienmetic(3.14, 400);
         Assert.True(a < huge && huge > a && a <= huge && huge >= a);
         Assert.True(new Scienmetic(0.05) < new Scienmetic(0.5));
+        var negative = new Scienmetic(-5000);
+        var hundred = new Scienmetic(100);
+        Assert.True(negative < hundred && hundred > negative && negative <= hundred && hundred >= negative);
 
         var parsed = new Scienmetic();
         parsed.FromString(huge.ToString());

@@ -59,6 +59,7 @@ namespace GameUtils
         public virtual void Clear()
         {
             taskList.Clear();
+            addList.Clear();
         }
 
         public virtual void FinishTimer(string id, bool sendFinishCallback = true)
@@ -119,7 +120,7 @@ namespace GameUtils
             elapsedTime = DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond - time;
 
             // update task timeRemaining
-            var enumerator = taskList.GetEnumerator();
+            var enumerator = new List<KeyValuePair<string, ITask>>(taskList).GetEnumerator();
             while (enumerator.MoveNext())
             {
                 var next = enumerator.Current;
@@ -155,9 +156,9 @@ namespace GameUtils
 
                         if (task.IntervalTime > task.IntervalDuration)
                         {
-                            // For example, duration 100 and accumulated 130 gives max(0, -30) = 0,
-                            // so the interval restarts from zero.
-                            task.IntervalTime = Math.Max(0, task.IntervalDuration - task.IntervalTime);
+                            // For example, duration 100 and accumulated 130 gives 30, so the
+                            // overshoot counts toward the next interval.
+                            task.IntervalTime = Math.Max(0, task.IntervalTime - task.IntervalDuration);
                             task.Callback(task.GetData());
                         }
                     }

@@ -230,7 +230,7 @@ namespace GameUtils
 
 		public override bool Equals(object obj)
 		{
-			return base.Equals (obj);
+			return obj is Scienmetic && this == (Scienmetic)obj;
 		}
 
 		public static bool operator ==(Scienmetic v1, Scienmetic v2)
@@ -251,9 +251,9 @@ namespace GameUtils
 
 		public static bool operator <(Scienmetic v1, Scienmetic v2)
 		{
-			// Negative exponents are compared as doubles. ToDecimal fills the cache only in the
-			// copies passed in.
-			if( v1.m_exp < 0 || v2.m_exp < 0 )
+			// Negative exponents and negative values are compared as doubles. ToDecimal fills the
+			// cache only in the copies passed in.
+			if( v1.m_exp < 0 || v2.m_exp < 0 || v1.m_value < 0 || v2.m_value < 0 )
 			{
 				return v1.ToDecimal() < v2.ToDecimal();
 			}
@@ -264,7 +264,7 @@ namespace GameUtils
 
 		public static bool operator >(Scienmetic v1, Scienmetic v2)
 		{
-			if( v1.m_exp < 0 || v2.m_exp < 0 )
+			if( v1.m_exp < 0 || v2.m_exp < 0 || v1.m_value < 0 || v2.m_value < 0 )
 			{
 				return v1.ToDecimal() > v2.ToDecimal();
 			}
@@ -274,7 +274,7 @@ namespace GameUtils
 
 		public static bool operator >=(Scienmetic v1, Scienmetic v2)
 		{
-			if( v1.m_exp < 0 || v2.m_exp < 0 )
+			if( v1.m_exp < 0 || v2.m_exp < 0 || v1.m_value < 0 || v2.m_value < 0 )
 			{
 				return v1.ToDecimal() >= v2.ToDecimal();
 			}
@@ -284,7 +284,7 @@ namespace GameUtils
 
 		public static bool operator <=(Scienmetic v1, Scienmetic v2)
 		{
-			if( v1.m_exp < 0 || v2.m_exp < 0 )
+			if( v1.m_exp < 0 || v2.m_exp < 0 || v1.m_value < 0 || v2.m_value < 0 )
 			{
 				return v1.ToDecimal() <= v2.ToDecimal();
 			}
@@ -791,7 +791,7 @@ namespace GameUtils
             Stopwatch watch = Stopwatch.StartNew();
             for( int i = 0; i < 1000000; i ++ )
             {
-                int countStart = Math.Min(0, (i - 1000));
+                int countStart = Math.Max(0, (i - 1000));
                 CostIntegral(s0, 0.085, countStart, i);
             }
             watch.Stop();
