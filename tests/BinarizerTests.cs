@@ -66,6 +66,9 @@ public class BinarizerTests
         Binarizer.ToBinary(Sample(), path, 0, key);
         AssertSame(Sample(), Binarizer.FromBinary<Saved>(path, 0, key));
         File.Delete(path);
+
+        var many = new Saved { m_levels = new int[1500] };
+        Assert.Equal(1500, Binarizer.FromBinaryBytes<Saved>(Binarizer.ToBinaryBytes(many)).m_levels.Length);
     }
 
     [Fact]

@@ -38,6 +38,10 @@ public class LRUCacheTests : IDisposable
         Assert.True(File.Exists(Path.Combine(m_dir, first + ".json")));
         Assert.Equal(3u, cache.GetItem(third).m_depth);
         Assert.Equal(1u, cache.GetItem(first).m_depth);
+
+        cache.ClearCache();
+        cache.AddItem(new Tile { m_depth = 9 });
+        Assert.Equal(1u, cache.GetItem(first).m_depth);
     }
 
     [Fact]
@@ -52,8 +56,9 @@ public class LRUCacheTests : IDisposable
 
         string readOnlyDir = Path.Combine(m_dir, "ro");
         var readOnly = new LRUCache<Tile>(1, 1, true, readOnlyDir);
-        readOnly.AddItem(new Tile { m_depth = 6 });
+        uint six = readOnly.AddItem(new Tile { m_depth = 6 });
         readOnly.AddItem(new Tile { m_depth = 7 });
         Assert.False(Directory.Exists(readOnlyDir));
+        Assert.Equal(6u, readOnly.GetItem(six).m_depth);
     }
 }

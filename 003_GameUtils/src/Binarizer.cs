@@ -32,10 +32,8 @@ namespace GameUtils
                     }
 
                     memstream.Flush();
-                    // GetBuffer returns the stream's whole internal array, which can be longer
-                    // than the bytes written, so the trailing unused capacity is scrambled and
-                    // returned too.
-                    bytes = memstream.GetBuffer();
+                    // ToArray returns just the bytes written.
+                    bytes = memstream.ToArray();
 
                     byte key = 0;
                     int keyLen0 = 0;
@@ -84,9 +82,8 @@ namespace GameUtils
             {
                 byte[] bytes = ToBinaryBytes(data, excludeTag, cryptKey);
 
-                // OpenOrCreate does not truncate, so if an existing file is longer than the new
-                // bytes, its old tail stays after them.
-                using (BinaryWriter writer = new BinaryWriter(new FileStream(path, FileMode.OpenOrCreate)))
+                // Create truncates an existing file, so no old tail stays after the new bytes.
+                using (BinaryWriter writer = new BinaryWriter(new FileStream(path, FileMode.Create)))
                 {
                     writer.Write(bytes);
                 }                
@@ -200,8 +197,8 @@ namespace GameUtils
         /// </summary>
         protected virtual void WriteData(object data, Type type, BinaryWriter writer, int depth)
         {
-            // depth goes up once for every child written, not only when nesting gets deeper, so a
-            // single long array or list can also reach this limit.
+            // depth goes up once for every level of nesting, so only deeply nested data reaches this
+            // limit.
             if(depth > 1000)
             {
                 throw new Exception("recursion error: depth limit exceeded");
@@ -226,7 +223,7 @@ namespace GameUtils
                 writer.Write(array.Length);
                 foreach (object element in array)
                 {
-                    this.WriteData(element, elementType, writer, ++depth);
+                    this.WriteData(element, elementType, writer, depth + 1);
                 }
             }
             // Dictionary.
@@ -249,7 +246,7 @@ namespace GameUtils
                     // Keys go through WritePod only, so only primitive, string or DateTime keys
                     // produce readable output.
                     this.WritePod(enumerator.Key, keyType, writer);
-                    this.WriteData(enumerator.Value, valueType, writer, ++depth);
+                    this.WriteData(enumerator.Value, valueType, writer, depth + 1);
                 }
             }
             // List.
@@ -267,7 +264,7 @@ namespace GameUtils
 
                 foreach (object val in list)
                 {
-                    this.WriteData(val, valueType, writer, ++depth);
+                    this.WriteData(val, valueType, writer, depth + 1);
                 }
             }
             // Messy shareable class.
@@ -287,7 +284,7 @@ namespace GameUtils
                     // keeps the two streams aligned.
                     if (!info.IsNotSerialized) // If there exists this attribute.
                     {
-                        this.WriteData(info.GetValue(data), info.FieldType, writer, ++depth);
+                        this.WriteData(info.GetValue(data), info.FieldType, writer, depth + 1);
                     }
                 }
 

@@ -102,8 +102,8 @@ namespace GameUtils
         }
 
         /// <summary>
-        /// Handles are 32-bit and wrap after 2^32 adds. ClearCache sets the counter back to 0,
-        /// after which new handles can match files already on disk.
+        /// Handles are 32-bit and wrap after 2^32 adds. ClearCache keeps the counter, so new handles
+        /// do not match handles already given out or files already on disk.
         /// </summary>
         public UInt32 AddItem(V value)
         {
@@ -241,8 +241,6 @@ namespace GameUtils
         {
             lock(m_lock)
             {
-                LRUCache<V>.m_handleCounter = 0;
-
                 m_lruDictionary.Clear();
                 m_sortingDictionary.Clear();
             }
@@ -293,8 +291,12 @@ namespace GameUtils
 
                 for (int i = 0, count = Math.Min(cleanUps, list.Count); i < count; ++i)
                 {
-                    // A read-only cache skips the write in Cache but still removes the item from
-                    // memory, so that item is lost.
+                    // A read-only cache skips the write in Cache, so it keeps in memory an item that
+                    // has no file on disk to be read back from.
+                    if (m_readOnly && !System.IO.File.Exists(m_cacheDir + "/" + list[i].Value + ".json"))
+                    {
+                        continue;
+                    }
                     Cache(list[i].Value, m_lruDictionary[list[i].Value]);
 
                     m_lruDictionary.Remove(list[i].Value);
@@ -305,8 +307,7 @@ namespace GameUtils
 
         protected UInt32 GetKey()
         {
-            Interlocked.Increment(ref LRUCache<V>.m_handleCounter);
-            return (UInt32)LRUCache<V>.m_handleCounter;
+            return (UInt32)Interlocked.Increment(ref LRUCache<V>.m_handleCounter);
         }
 
         protected long GetSortId()
