@@ -50,7 +50,7 @@ public class EffectsTests : EngineTest
     [Fact]
     public void TheBlurBufferIsDividedByTheLargestDivisorTheScreenAndMemoryCallFor()
     {
-        var cases = new[] { (420f, 1024, "Desktop", 4f), (300f, 1024, "Desktop", 2f), (400f, 1024, "Desktop", 1f), (300f, 128, "Desktop", 8f), (420f, 1024, "Moto RAZR M", 8f) };
+        var cases = new[] { (420f, 1024, "Desktop", 4f), (300f, 1024, "Desktop", 2f), (400f, 1024, "Desktop", 4f), (300f, 128, "Desktop", 8f), (420f, 1024, "Moto RAZR M", 8f) };
         try
         {
             foreach (var (dpi, memory, model, divisor) in cases)

@@ -370,7 +370,6 @@ public static class GameScenes
         SideButtonHookup.LinkButton<WatchAdController>(root, hints["Tutorial06-Ads"], "Button Watch Ad dummy");
         Button(hints["Tutorial07-ClaimJumpers"], "Button Claim Jumpers Dummy", "Claim Jumpers");
         Label(hints["Tutorial07-ClaimJumpers"], "Label Mult_Time Value Dummy");
-        SideButtonHookup.LinkButton<InvestorsController>(root, hints["Tutorial07-ClaimJumpers"], "Button Claim Jumpers Dummy");
         root.AddComponent<TutorialManager>();
     }
 
@@ -544,6 +543,7 @@ public static class GameScenes
         Button(popup, "Button Debug Reset", "Debug reset").AddComponent<DebugReset>();
         NavStops(popup.AddComponent<ControllableSideMenu>(), popup, "Button Jump Claims", "Button Claim Jumpers Back");
         Button(main, "Button Claim Jumpers", "Claim Jumpers");
+        SideButtonHookup.LinkButton<InvestorsController>(root, main, "Button Claim Jumpers");
     }
 
     private static void BuildUnlocks(GameObject root, GameObject main)

@@ -66,15 +66,15 @@ public class PostEffectsController : MonoBehaviour
 
                 PostFX.BufOpt dp = (PostFX.BufOpt)values.GetValue(i);
 
-                // The cut-off is 400 despite the enum names, so a screen of exactly 400 dpi
-                // matches neither density option.
-                if (dp == PostFX.BufOpt.DpiAbove350 && dpi > 400.0f)
+                // The cut-off is 350, as the enum names say; a screen of exactly 350 dpi counts as
+                // above.
+                if (dp == PostFX.BufOpt.DpiAbove350 && dpi >= 350.0f)
                 {
                     widthDivisor = pfx.m_divisors[fpos];
                     heightDivisor = pfx.m_divisors[fpos + 1];
                 }
 
-                if (dp == PostFX.BufOpt.DpiBelow350 && dpi < 400.0f)
+                if (dp == PostFX.BufOpt.DpiBelow350 && dpi < 350.0f)
                 {
                     widthDivisor = pfx.m_divisors[fpos];
                     heightDivisor = pfx.m_divisors[fpos + 1];
@@ -92,8 +92,8 @@ public class PostEffectsController : MonoBehaviour
                     heightDivisor = pfx.m_divisors[fpos + 1];
                 }
 
-                // A grey-listed model takes every option's divisors, whatever its dpi or memory.
-                if (isGrey)
+                // A grey-listed model also takes the grey-list option's divisors.
+                if (dp == PostFX.BufOpt.OnGreyList && isGrey)
                 {
                     widthDivisor = pfx.m_divisors[fpos];
                     heightDivisor = pfx.m_divisors[fpos + 1];

@@ -59,9 +59,14 @@ public class SetGameData : ProgressGameBase
                             }
                             else if(field.FieldType == typeof(int))
                             {
-                                int n = Convert.ToInt32(kv[1]);
-                                field.SetValue(s_gameState, n);
-                                ProgressGameBase.SaveGame();
+                                // A value that is not a whole number is skipped, and parsing
+                                // carries on with the next pair.
+                                int n;
+                                if(int.TryParse(kv[1], out n))
+                                {
+                                    field.SetValue(s_gameState, n);
+                                    ProgressGameBase.SaveGame();
+                                }
                             }
                             else if(field.FieldType == typeof(string))
                             {

@@ -524,9 +524,12 @@ public class StatsController : ProgressGamePopupBase {
                 if (choice == DialogController.Choice.ONE) {
                     if (inputText.Length > 0) {
                         // Bad words are replaced before trimming. The trim covers spaces, newlines
-                        // and tabs only. A name that was all whitespace can end up empty, and it
-                        // is still offered for confirmation.
+                        // and tabs only. A name that was all whitespace ends up empty and is not
+                        // offered for confirmation.
                         inputText = Crosstales.BWF.Manager.BadWordManager.ReplaceAll(inputText).Trim(new char[] { ' ', '\n', '\t' });
+                        if (inputText.Length == 0) {
+                            return;
+                        }
 
                         // In the editor the confirmation has no callback, so nothing is saved and
                         // no name change is used up.
@@ -697,6 +700,8 @@ public class StatsController : ProgressGamePopupBase {
                }
            }, null);
                             } else {
+                                controller.m_okButton.isEnabled = true;
+                                tt.Canceled = true;
                                 Log.Warning("SaveToCloud - Not signed in");
                             }
                         },

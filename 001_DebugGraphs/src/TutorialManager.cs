@@ -125,7 +125,7 @@ public class TutorialManager : ProgressGameBase
         m_adsButton = GameUtils.JALDALIXUtil.FindGameObject<UIButton>(gameObject, "Button Watch");
 
         m_dummyClaimJumpersButton = GameUtils.JALDALIXUtil.FindGameObject<UIButton>(gameObject, "Button Claim Jumpers Dummy");
-        SideButtonHookup.LinkButton<InvestorsController>(root, gameObject, "Button Claim Jumpers");
+        SideButtonHookup.LinkButton<InvestorsController>(root, gameObject, "Button Claim Jumpers Dummy");
         m_claimJumpersButton = GameUtils.JALDALIXUtil.FindGameObject<UIButton>(gameObject, "Button Claim Jumpers");
 
         m_claimJumperSprite = GameUtils.JALDALIXUtil.FindGameObject<UISprite>(gameObject, "Button Claim Jumpers Dummy");
