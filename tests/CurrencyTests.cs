@@ -49,11 +49,12 @@ public class CurrencyTests : EngineTest
         Assert.Equal("200", go.GetComponent<UILabel>().text);
 
         counter.m_countDirection = Counter.CountDirection.Default;
-        counter.m_delay = 0.3;
+        counter.m_delay = 1;
+        counter.m_durationSeconds = 1;
         counter.StartCounting();
-        EngineLoop.Run(0.45f);
+        EngineLoop.Run(1.3f);
         Assert.True(counter.m_running);
-        EngineLoop.Run(0.3f);
+        EngineLoop.Run(1f);
         Assert.Equal("1,500", go.GetComponent<UILabel>().text);
     }
 }
