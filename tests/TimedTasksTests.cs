@@ -38,6 +38,18 @@ public class TimedTasksTests : EngineTest
     }
 
     [Fact]
+    public void TaskScheduledBetweenFramesWaitsItsWholeTime()
+    {
+        EngineLoop.RunFrame();
+        System.Threading.Thread.Sleep(100);
+        m_scheduler.ScheduleTask(OneShot("due", 150));
+        EngineLoop.RunFrame();
+        System.Threading.Thread.Sleep(80);
+        EngineLoop.RunFrame();
+        Assert.Empty(m_fired);
+    }
+
+    [Fact]
     public void OverdueTaskFiresAtOnceAndIsNotQueued()
     {
         DateTime now = DateTime.UtcNow;

@@ -42,6 +42,12 @@ namespace GameUtils
                 }
 
                 task.Complete = false;
+                // The next Update takes off all the time since the last one, part of which went by
+                // before this task was scheduled; that part is given back here.
+                if (time > 0)
+                {
+                    task.TimeRemaining += DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond - time;
+                }
 
                 TimeSpan timeDiff = task.DueTime() - task.StartTime();
                 addList.Add(task);
