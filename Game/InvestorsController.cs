@@ -46,20 +46,20 @@ public class InvestorsController : ProgressGamePopupBase
 		{
 			if (m_chars.Length < size)
 			{
-				char[] array = null;
+				char[] old = null;
 				// The old contents are kept in a temporary array first because Reserve replaces
 				// m_chars without copying.
 				if (doCopy && m_size > 0)
 				{
-					array = new char[m_chars.Length];
-					CopyTo(false, ref array);
+					old = new char[m_chars.Length];
+					CopyTo(false, ref old);
 				}
 				// Reserves half again the requested size so that repeated small growth does not
 				// reallocate every time, e.g. asking for 10 reserves 15.
-				Reserve((int)((float)size * 1.5f));
+				Reserve((int)(size * 1.5f));
 				if (doCopy && m_size > 0)
 				{
-					CopyTo(resize: false, ref array, ref m_chars);
+					CopyTo(resize: false, ref old, ref m_chars);
 				}
 			}
 			m_size = size;
@@ -91,16 +91,16 @@ public class InvestorsController : ProgressGamePopupBase
 		/// </summary>
 		public int CopyTo(bool resize, ref char[] from, ref char[] to)
 		{
-			int num = from.Length;
-			int num2 = to.Length;
-			if (resize && num > num2)
+			int fromLength = from.Length;
+			int toLength = to.Length;
+			if (resize && fromLength > toLength)
 			{
-				to = new char[num];
+				to = new char[fromLength];
 			}
-			int num3 = Math.Min(num2, num);
+			int count = Math.Min(toLength, fromLength);
 			// BlockCopy counts bytes, so the char count is doubled because each char is two bytes.
-			Buffer.BlockCopy(from, 0, to, 0, 2 * num3);
-			return num3;
+			Buffer.BlockCopy(from, 0, to, 0, 2 * count);
+			return count;
 		}
 	}
 
@@ -231,7 +231,7 @@ public class InvestorsController : ProgressGamePopupBase
 	}
 
 	[ContextMenu("Set 5x")]
-	public void SetX5()
+	public void Set5X()
 	{
 		s_sessionDbgOffset = FundsToXMultiplier(5.0) - s_gameState.m_lifetimeEarnings;
 	}
@@ -270,66 +270,64 @@ public class InvestorsController : ProgressGamePopupBase
 		// writes game state.
 		s_gameState.NewInvestors = NewInvestorsClaimable();
 		double maxMultiple = GetMaxMultiple();
-		double num = CalculateCurrentMultiple(s_gameState);
-		double num2 = num / maxMultiple;
-		double num3 = 1.0 / maxMultiple;
-		double num4 = 1.0 - num3;
-		float num5 = ConvertToSliderProgress(num, maxMultiple);
-		double num6 = 0.0;
-		double num7 = FundsToXMultiplier(kMinMultiple) - s_gameState.m_lifetimeEarnings;
+		double multiple = CalculateCurrentMultiple(s_gameState);
+		double oneXProgress = 1.0 / maxMultiple;
+		double progressRange = 1.0 - oneXProgress;
+		float sliderProgress = ConvertToSliderProgress(multiple, maxMultiple);
+		double secondsLeft = 0.0;
+		double sessionEarningsNeeded = FundsToXMultiplier(kMinMultiple) - s_gameState.m_lifetimeEarnings;
 		// The claim is offered once the multiple reaches 1.001, when a debug offset is active, or
 		// once session earnings pass the session earnings that yield that multiple.
-		if (num >= kMinMultiple || s_sessionDbgOffset > 0.0 || s_gameState.SessionEarnings > num7)
+		if (multiple >= kMinMultiple || s_sessionDbgOffset > 0.0 || s_gameState.SessionEarnings > sessionEarningsNeeded)
 		{
-			buttonFill = (float)num5;
+			buttonFill = sliderProgress;
 			// The progress bar keeps its first 0.213 for the countdown phase and maps the multiple
 			// phase onto the remaining 0.787.
-			sliderValue = (float)(0.213 + ((double)num5 - num3) / num4 * 0.787);
-			text = $"{Math.Max(1.0, num):0.00}x";
+			sliderValue = (float)(kRampUpOffset + (sliderProgress - oneXProgress) / progressRange * 0.787);
+			text = $"{Math.Max(1.0, multiple):0.00}x";
 			state = ClaimState.Mult;
 		}
 		else
 		{
-			double num8 = ProgressGameBase.State.TotalProfitPerSec(s_gameState);
+			double profitPerSec = ProgressGameBase.State.TotalProfitPerSec(s_gameState);
 			// Seconds until the minimum multiple equal the missing funds divided by profit per
 			// second; at zero profit this becomes infinity, so the label shows "Infinite" instead.
-			num6 = num7 - s_gameState.SessionEarnings;
-			num6 /= num8;
+			secondsLeft = sessionEarningsNeeded - s_gameState.SessionEarnings;
+			secondsLeft /= profitPerSec;
 			buttonFill = 0f;
 			// The countdown phase fills the bar over a 48-hour window (172800 s): 24 h left gives
 			// 0.5 * 0.213.
-			sliderValue = (float)(Math.Max(0.0, 172800.0 - num6) / 172800.0 * 0.213);
-			if (num8 == 0.0)
+			sliderValue = (float)(Math.Max(0.0, 172800.0 - secondsLeft) / 172800.0 * kRampUpOffset);
+			if (profitPerSec == 0.0)
 			{
 				text = "Infinite";
 			}
 			else
 			{
-				text = CountdownTime(num6, ref s_countdownBuffer);
+				text = CountdownTime(secondsLeft, ref s_countdownBuffer);
 			}
 			state = ClaimState.Time;
 		}
 		// Returns the seconds left in the countdown phase, or 0 once a multiple is shown.
-		return num6;
+		return secondsLeft;
 	}
 
 	public static string CountdownTime(double seconds, ref StringBuilder sb)
 	{
-		double num = Math.Floor(seconds / 3600.0);
-		double num2 = Math.Floor(seconds / 3600.0);
-		double num3 = Math.Floor((seconds - num2 * 3600.0) / 60.0);
-		seconds = Math.Floor(seconds - num2 * 3600.0 - num3 * 60.0);
+		double hours = Math.Floor(seconds / 3600.0);
+		double minutes = Math.Floor((seconds - hours * 3600.0) / 60.0);
+		seconds = Math.Floor(seconds - hours * 3600.0 - minutes * 60.0);
 		sb.Length = 0;
 		// Past 180 hours, only the hour count is shown, formatted as a currency-style value.
-		if (num2 > 180.0)
+		if (hours > 180.0)
 		{
-			Currency.Value8PlacesAndDenominationThreshold2(num2, isDollars: false, ref sb);
+			Currency.Value8PlacesAndDenominationThreshold2(hours, isDollars: false, ref sb);
 			sb.Append(" hrs");
 			return sb.ToString();
 		}
-		sb.Append(num2);
+		sb.Append(hours);
 		sb.Append("h ");
-		sb.Append(num3);
+		sb.Append(minutes);
 		sb.Append("m ");
 		sb.Append(seconds);
 		sb.Append("s");
@@ -342,17 +340,16 @@ public class InvestorsController : ProgressGamePopupBase
 	/// </summary>
 	public static float ConvertToSliderProgress(double profitMultiple, double maxMultiple)
 	{
-		double num = profitMultiple / maxMultiple;
+		double progress = profitMultiple / maxMultiple;
 		if (profitMultiple < 1.0)
 		{
 			return 0f;
 		}
-		if (num > 0.833333333333333)
+		if (progress > 0.833333333333333)
 		{
-			double num2 = 0.166666666666666;
-			num = 0.833333333333333 + profitMultiple / 100.0 * num2;
+			progress = 0.833333333333333 + profitMultiple / 100.0 * 0.166666666666666;
 		}
-		return (float)num;
+		return (float)progress;
 	}
 
 	public static double GetMaxMultiple()
@@ -377,9 +374,9 @@ public class InvestorsController : ProgressGamePopupBase
 		}
 		// Current multiple is new investor power over existing investor power, with the divisor
 		// held at least 1 so a first claim does not divide by zero.
-		double num = state.Investors * state.InvestorBonus;
-		double num2 = NewInvestorsClaimable(state) * state.InvestorBonus;
-		return Math.Max(0.0, num2 / Math.Max(1.0, num));
+		double investorPower = state.Investors * state.InvestorBonus;
+		double newInvestorPower = NewInvestorsClaimable(state) * state.InvestorBonus;
+		return Math.Max(0.0, newInvestorPower / Math.Max(1.0, investorPower));
 	}
 
 	public static double NewInvestorsClaimable(ProgressGameBase.State state)
@@ -390,8 +387,8 @@ public class InvestorsController : ProgressGamePopupBase
 		}
 		// Investors grow with the square root of earnings: multiplier * sqrt(earnings / divisor),
 		// floored, and counts below 1 become 0.
-		double num = Math.Floor(s_investorFormula.m_multiplier * Math.Sqrt(Math.Max(0.0, state.SessionEarnings + s_sessionDbgOffset) / s_investorFormula.m_divisor));
-		return Math.Max(0.0, (!(num < 1.0)) ? num : 0.0);
+		double investors = Math.Floor(s_investorFormula.m_multiplier * Math.Sqrt(Math.Max(0.0, state.SessionEarnings + s_sessionDbgOffset) / s_investorFormula.m_divisor));
+		return Math.Max(0.0, investors < 1.0 ? 0.0 : investors);
 	}
 
 	public static double FundsToMaxMultiplier(ProgressGameBase.State state, double multiple)
@@ -400,20 +397,18 @@ public class InvestorsController : ProgressGamePopupBase
 		{
 			s_investorFormula = GetInvestorConfigAsset().AssetData[0];
 		}
-		double num = state.InvestorBonus;
+		double bonus = state.InvestorBonus;
 		// A zero bonus is filled in from lifetime earnings and written back to the state before
 		// use.
-		if (num == 0.0)
+		if (bonus == 0.0)
 		{
-			double num2 = (state.InvestorBonus = CalculateBonusPerentage());
-			num = num2;
+			bonus = state.InvestorBonus = CalculateBonusPerentage();
 		}
-		double num3 = Math.Max(1.0, state.Investors * num);
-		InvestorFormulaModel investorFormulaModel = s_investorFormula;
+		double investorPower = Math.Max(1.0, state.Investors * bonus);
 		// Inverts the square-root formula: the funds needed for a multiple are divisor * (current
 		// power * multiple / (bonus * multiplier))^2, on top of lifetime earnings.
-		double num4 = Math.Pow(num3 * multiple / (num * investorFormulaModel.m_multiplier), 2.0);
-		return investorFormulaModel.m_divisor * num4 + state.m_lifetimeEarnings;
+		double fundsRatio = Math.Pow(investorPower * multiple / (bonus * s_investorFormula.m_multiplier), 2.0);
+		return s_investorFormula.m_divisor * fundsRatio + state.m_lifetimeEarnings;
 	}
 
 	public static double FundsToMaxMultiplier(ProgressGameBase.State state = null)
@@ -422,7 +417,7 @@ public class InvestorsController : ProgressGamePopupBase
 		{
 			s_investorFormula = GetInvestorConfigAsset().AssetData[0];
 		}
-		return FundsToMaxMultiplier((state != null) ? state : s_gameState, s_investorFormula.m_maxMultiplePerSession);
+		return FundsToMaxMultiplier(state ?? s_gameState, s_investorFormula.m_maxMultiplePerSession);
 	}
 
 	public static double FundsToXMultiplier(double multX)
@@ -446,8 +441,8 @@ public class InvestorsController : ProgressGamePopupBase
 
 	public static double CalculateBonusPerentage(ProgressGameBase.State state = null)
 	{
-		ProgressGameBase.State state2 = ((state != null) ? state : s_gameState);
-		double num = 0.02;
+		ProgressGameBase.State current = state ?? s_gameState;
+		double bonus = 0.02;
 		if (s_investorFormula == null)
 		{
 			s_investorFormula = GetInvestorConfigAsset().AssetData[0];
@@ -455,15 +450,15 @@ public class InvestorsController : ProgressGamePopupBase
 		// Log10 truncated to an int gives the earnings magnitude; the loop keeps the last bonus
 		// whose threshold is met, so m_bonusData is expected in ascending order. Below any
 		// threshold the bonus stays 0.02.
-		int num2 = (int)Math.Log10(state2.m_lifetimeEarnings);
+		int magnitude = (int)Math.Log10(current.m_lifetimeEarnings);
 		for (int i = 0; i < s_investorFormula.m_bonusData.Count; i++)
 		{
-			if (num2 >= s_investorFormula.m_bonusData[i].m_activateAtMagnitude)
+			if (magnitude >= s_investorFormula.m_bonusData[i].m_activateAtMagnitude)
 			{
-				num = s_investorFormula.m_bonusData[i].m_bonus;
+				bonus = s_investorFormula.m_bonusData[i].m_bonus;
 			}
 		}
-		return num;
+		return bonus;
 	}
 
 	private void ClaimInvestorsHelper(bool doReset = true)

@@ -48,7 +48,7 @@ public class LoadController : MonoBehaviour
 		m_elapsedTime += Time.deltaTime;
 		// The loading screen stays fully opaque for at least m_minDisplayTime before the fade
 		// starts.
-		if (!(m_elapsedTime > m_minDisplayTime))
+		if (m_elapsedTime <= m_minDisplayTime)
 		{
 			return;
 		}
@@ -67,9 +67,9 @@ public class LoadController : MonoBehaviour
 		}
 		// Fade progress runs from 0 to 1 over m_fadeTimeSec; the welcome-back countdown is started
 		// once with the same duration.
-		float num = (m_elapsedTime - m_minDisplayTime) / m_fadeTimeSec;
-		m_uiPanel.alpha = Mathf.Lerp(1f, 0f, m_curve.Evaluate(num));
-		if (num >= 1f)
+		float progress = (m_elapsedTime - m_minDisplayTime) / m_fadeTimeSec;
+		m_uiPanel.alpha = Mathf.Lerp(1f, 0f, m_curve.Evaluate(progress));
+		if (progress >= 1f)
 		{
 			m_doFade = false;
 			base.gameObject.SetActive(value: false);

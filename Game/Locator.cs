@@ -131,33 +131,32 @@ public class Locator : MonoBehaviour
 
 	public static void ValidateLocators()
 	{
-		bool flag = false;
-		List<int> list = new List<int>();
+		bool hasErrors = false;
 		for (int i = 0; i < Instance.m_register.Count; i++)
 		{
 			if (Instance.m_register[i] != null)
 			{
 				for (int j = 0; j < Instance.m_register[i].m_entries.Count; j++)
 				{
-					if (!(Instance.m_register[i].m_entries[j] != null))
+					if (Instance.m_register[i].m_entries[j] == null)
 					{
 						Debug.LogError("Locator register entry is NULL at regiser[ " + i + "] entry index" + j);
-						flag = true;
+						hasErrors = true;
 					}
 					else if (Instance.m_register[i].m_entries[j].m_script == null)
 					{
 						Debug.LogError("Locator script at register[" + i + "].entries[" + j + "] is null");
-						flag = true;
+						hasErrors = true;
 					}
 				}
 			}
 			else
 			{
 				Debug.LogError("Locator register is NULL at index " + i);
-				flag = true;
+				hasErrors = true;
 			}
 		}
-		if (!flag)
+		if (!hasErrors)
 		{
 			Debug.Log("--==||Locator Validated||==--");
 		}

@@ -83,11 +83,11 @@ public class LogCapture : ProgressGameBase
 		StorageReference storageReference = FirebaseStorage.DefaultInstance.GetReferenceFromUrl("gs://log-capture-bucket.example");
 		// Characters that would break path segments in the device model are replaced with
 		// underscores.
-		string text = SystemInfo.deviceModel.Replace(',', '_').Replace(' ', '_').Replace('-', '_')
+		string deviceModel = SystemInfo.deviceModel.Replace(',', '_').Replace(' ', '_').Replace('-', '_')
 			.Replace('*', '_')
 			.Replace('?', '_');
-		string text2 = PreciseLocale.GetRegion().Replace('-', '_');
-		return storageReference.Child("log_capture").Child(text2).Child(text)
+		string region = PreciseLocale.GetRegion().Replace('-', '_');
+		return storageReference.Child("log_capture").Child(region).Child(deviceModel)
 			.Child(string.Empty + DateTime.UtcNow.ToString("yyyy_MM_dd_HH_mm_ss"));
 	}
 
