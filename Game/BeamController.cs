@@ -57,7 +57,7 @@ public class BeamController : ProgressGameBase {
 	public void StartBeam(){
 		// The material is copied before the textures are assigned, so the source material asset
 		// is left as it is; every child renderer then gets the copy.
-		m_beamMaterial = (Material)Object.Instantiate(m_beamMaterial);
+		m_beamMaterial = Object.Instantiate(m_beamMaterial);
 		if (m_beamBaseTexture != null) {
 			m_beamMaterial.mainTexture = m_beamBaseTexture;
 		}

@@ -160,7 +160,7 @@ public class CounterFX : ProgressGameBase {
 			float elapsedPercent = m_elapsed/m_spawnDuration;
 			// The spawn curve sets how many of m_spawnAmount should exist by now, e.g. with 10
 			// particles and curve value 0.35, four are spawned.
-			float particlesToSpawn = m_spawnAtOnce? (float)m_spawnAmount : m_spawnCurve.Evaluate(Mathf.Max(0,elapsedPercent)) * (float)m_spawnAmount;
+			float particlesToSpawn = m_spawnAtOnce? m_spawnAmount : m_spawnCurve.Evaluate(Mathf.Max(0,elapsedPercent)) * m_spawnAmount;
 			if (m_spawnedCount < particlesToSpawn) {
 				// Reseeds from the clock before each spawn batch.
 				UnityEngine.Random.InitState((int)DateTime.Now.Ticks);
@@ -188,7 +188,7 @@ public class CounterFX : ProgressGameBase {
 						int oldValue = m_currentValue;
 						// Ceil of the lerp, e.g. 100 to 105 over 3 hits gives 102, 104, 105,
 						// ending exactly at the new amount.
-						m_currentValue = (int)Mathf.Ceil(Mathf.Lerp(m_currentValueMinusValueToAdd, m_currentValuePlusValueToAdd, (float)m_collisionCount / (float)m_spawnAmount));
+						m_currentValue = (int)Mathf.Ceil(Mathf.Lerp(m_currentValueMinusValueToAdd, m_currentValuePlusValueToAdd, (float)m_collisionCount / m_spawnAmount));
 
 						if(m_countDestinationLabel != null){
 							m_countDestinationLabel.text = string.Empty + m_currentValue;

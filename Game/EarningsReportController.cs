@@ -780,7 +780,7 @@ public class EarningsReportController : ProgressGamePopupBase
 
         spinner.StartSpinner(new string[]{ "Refreshing", "Refreshing.", "Refreshing..", "Refreshing..." });
         WaitForSeconds wfs = new WaitForSeconds(0.5f);
-        EarningsCompetionConnect connect = Locator.Instance.Locate<EarningsCompetionConnect> () as EarningsCompetionConnect;
+        EarningsCompetionConnect connect = Locator.Instance.Locate<EarningsCompetionConnect> ();
         // Polls every half second with no time limit until the connection reports Connected.
         while (connect.CurrentState != EarningsCompetionConnect.ConnState.Connected)
         {
@@ -837,7 +837,7 @@ public class EarningsReportController : ProgressGamePopupBase
 
     public void GetTrophiesForId(string uid, out UserTrophies trophies)
     {
-        bool successs = m_idToTrophies.TryGetValue(uid, out trophies);
+        m_idToTrophies.TryGetValue(uid, out trophies);
     }
 
     public void HandleChildAdded(object sender, Firebase.Database.ChildChangedEventArgs args)
@@ -1222,7 +1222,7 @@ public class EarningsReportController : ProgressGamePopupBase
         }
         else
         {
-            cardObj = Instantiate(m_cardPrefab) as GameObject;
+            cardObj = Instantiate(m_cardPrefab);
         }
 
         EarningsCard card = cardObj.GetComponent<EarningsCard>();

@@ -130,7 +130,7 @@ public class PostFX
 		// e.g. 1920x1080 with divisors 2 and 4 gives 960x270.
 		if (m_rt == null)
 		{
-			m_rt = RenderTexture.GetTemporary((int)((float)Screen.width / m_widthDivisor), (int)((float)Screen.height / m_heightDivisor), 0, m_rtFormat, m_rtReadWriteFormat, (int)m_antiAliasingLevel);
+			m_rt = RenderTexture.GetTemporary((int)(Screen.width / m_widthDivisor), (int)(Screen.height / m_heightDivisor), 0, m_rtFormat, m_rtReadWriteFormat, (int)m_antiAliasingLevel);
 			m_rt.useMipMap = m_useMipMaps;
 			m_rt.autoGenerateMips = m_useMipMaps;
 		}

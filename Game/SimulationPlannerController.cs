@@ -800,7 +800,7 @@ public class Tile : System.IComparable, ILRUCacheItem
 		// Uses the runtime type, so a subclass writes its extra fields too. Column order follows
 		// GetFields, which has no guaranteed order, so the header can differ in order from the
 		// rows.
-		System.Reflection.FieldInfo[] fields = ((System.Type)data.GetType()).GetFields();
+		System.Reflection.FieldInfo[] fields = data.GetType().GetFields();
 		
 		if( fields != null )
 		{
@@ -823,7 +823,7 @@ public class Tile : System.IComparable, ILRUCacheItem
 	public static string GetTSVRowHeader< T >( List< string > exclusions )
 	{	
 		string output = string.Empty;
-		System.Reflection.FieldInfo[] fields = ((System.Type)typeof(T)).GetFields();
+		System.Reflection.FieldInfo[] fields = typeof(T).GetFields();
 		
 		if( fields != null )
 		{

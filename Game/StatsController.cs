@@ -318,7 +318,7 @@ public class StatsController : ProgressGamePopupBase {
 
             // The line height assumes the label holds m_lineCount lines. If the denomination list
             // changes length, the scroll target drifts unless 295 is updated to match.
-            float lineHeight = (float)m_ledgerLabel.height / m_lineCount;
+            float lineHeight = m_ledgerLabel.height / m_lineCount;
             float valueY = lineHeight * nSets;
 
             m_ledgerScrollPosition = m_ledgerScrollView.transform.localPosition;

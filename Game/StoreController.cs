@@ -188,7 +188,6 @@ public class StoreController
     /// </summary>
     public GameObject InstantiateType(ItemModel.ItemType type, string prefabName)
     {
-        Object prefab = null;
         m_timePrefab = m_timePrefab == null ? Resources.Load("prefab_StoreItem_Time") : m_timePrefab;
         m_profitPrefab = m_profitPrefab == null ? Resources.Load("prefab_StoreItem_ProfitMultiply") : m_profitPrefab;
         m_scripPrefab = m_scripPrefab == null ? Resources.Load("prefab_StoreItem_Subscription") : m_scripPrefab;

@@ -11,8 +11,7 @@ public class StoreDialogController : DialogController
     public static StoreDialogController ShowMultiplierConfirmation(CounterFX counterFxSource, int counterAmount, int dialogIndex, string message, string ok, DialogController.OnExitCallback onExit, DialogController.OnShowCallback onShow = null, CounterFX.OnCounterDeactivate counterDeactivate = null)
     {
         GameObject ngui = NGUITools.GetRoot(ProgressGameBase.GetProgressControllerList()[0].gameObject);
-        GameObject dialogGO = null;
-        dialogGO = NGUITools.AddChild(ngui, Resources.Load("StoreConfirm_Dialog " + (dialogIndex + 1)) as GameObject);
+        GameObject dialogGO = NGUITools.AddChild(ngui, Resources.Load("StoreConfirm_Dialog " + (dialogIndex + 1)) as GameObject);
 
         StoreDialogController dialogController = dialogGO.GetComponentInChildren<StoreDialogController>();
 

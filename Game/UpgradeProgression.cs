@@ -100,8 +100,8 @@ public class UpgradeProgression
             // rewritten to steer the curve.
             if (upgradeIndex > 25)
             {
-                m_bonusSlope = BonusProgressionSteering(new Vector2((float)upgradeIndex, (float)multiplier.m_exp), 
-                                                        new Vector2((float)upgradeIndex, upgradeIndex * (float)kSlope));
+                m_bonusSlope = BonusProgressionSteering(new Vector2(upgradeIndex, (float)multiplier.m_exp), 
+                                                        new Vector2(upgradeIndex, upgradeIndex * (float)kSlope));
 
                 // The steered y is split into an integer exponent and one digit of mantissa, e.g.
                 // 3.47 gives exponent 3 and value 4.
@@ -129,7 +129,7 @@ public class UpgradeProgression
             Scienmetic.opMult(multiplier, costInv, ref multiplier); // match multiplication by game...
 
          
-            graph.AddValue(new Vector2((float)upgradeIndex, (float)multiplier.m_exp ));
+            graph.AddValue(new Vector2(upgradeIndex, (float)multiplier.m_exp ));
 		}
 	}
 
