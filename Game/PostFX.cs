@@ -101,7 +101,7 @@ public class PostFX
 	/// </summary>
 	public void Init()
 	{
-		m_textureIds = new int[8]
+		m_textureIds = new int[MAX_INPUTS]
 		{
 			Shader.PropertyToID("_inputTexture0"),
 			Shader.PropertyToID("_inputTexture1"),
@@ -141,9 +141,8 @@ public class PostFX
 		if (m_material != null)
 		{
 			Texture texture = null;
-			int i = 0;
 			// Inputs beyond the eighth are ignored, since no shader slot exists for them.
-			for (int num = m_inputs.Length; i < num && i < 8; i++)
+			for (int i = 0; i < m_inputs.Length && i < MAX_INPUTS; i++)
 			{
 				Input input = m_inputs[i];
 				switch (input.m_type)
@@ -163,8 +162,7 @@ public class PostFX
 				// one wins, and with none the source is null.
 				case InputType.BasePostFX:
 				{
-					PostFX postFX2 = postFxMasterList[input.m_name];
-					texture = postFX2.m_rt;
+					texture = postFxMasterList[input.m_name].m_rt;
 					break;
 				}
 				case InputType.Base:

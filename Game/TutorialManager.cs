@@ -882,7 +882,7 @@ public class TutorialManager : ProgressGameBase
     {
         // The session earnings needed for a 1.001 multiplier. The hint only fires once that much
         // has been earned and the main screen is up.
-        double currentBank = InvestorsController.FundsToXMultiplier(1.001) - s_gameState.m_lifetimeEarnings;
+        double currentBank = InvestorsController.FundsToXMultiplier(InvestorsController.kMinMultiple) - s_gameState.m_lifetimeEarnings;
         if (s_gameState.m_sessionEarnings >= currentBank && m_mainMenu.activeSelf)
         {
             SetupTutorial07();
