@@ -49,7 +49,6 @@ namespace GameUtils
                     task.TimeRemaining += DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond - time;
                 }
 
-                TimeSpan timeDiff = task.DueTime() - task.StartTime();
                 addList.Add(task);
             }
             return true;
