@@ -26,9 +26,9 @@ namespace GameUtils
                 {
                     using (BinaryWriter writer = new BinaryWriter(memstream))
                     {
-                        Binarizer json = new Binarizer(excludeTag);
+                        Binarizer binarizer = new Binarizer(excludeTag);
                         int depth = 0;
-                        json.WriteData(data, data.GetType(), writer, depth);
+                        binarizer.WriteData(data, data.GetType(), writer, depth);
                     }
 
                     memstream.Flush();
@@ -131,9 +131,9 @@ namespace GameUtils
                 {
                     using (BinaryReader reader = new BinaryReader(memstream))
                     {
-                        Binarizer json = new Binarizer(excludeTag);
+                        Binarizer binarizer = new Binarizer(excludeTag);
                         Type type = typeof(T);
-                        return (T)json.ReadData(type, reader);
+                        return (T)binarizer.ReadData(type, reader);
                     }
                 }
             }
@@ -327,7 +327,7 @@ namespace GameUtils
                 if (CheckNullByte(reader))
                 {
                     // A null dictionary written out comes back as an empty instance, not null.
-                    // Lists at 321 behave the same way.
+                    // Lists behave the same way.
                     return Activator.CreateInstance(type) as IDictionary;
                 }
 

@@ -50,9 +50,9 @@ namespace GameUtils
             }
         }
 
-        public LRUCache(int cacheItemCount, int m_bytesPerItem, bool readOnly = false, string cacheDir = "../tilecache")
+        public LRUCache(int cacheItemCount, int bytesPerItem, bool readOnly = false, string cacheDir = "../tilecache")
         {
-            Set(cacheItemCount, m_bytesPerItem, readOnly, cacheDir);
+            Set(cacheItemCount, bytesPerItem, readOnly, cacheDir);
         }
 
         public static void Reset()
