@@ -39,10 +39,8 @@ public class MainMenuController : ProgressGameBase
 		{
 			return;
 		}
-		int num;
-		m_frame = (num = m_frame) + 1;
 		// The unlock check runs only every fifth frame to spread its cost.
-		if (num % 5 == 0)
+		if (m_frame++ % 5 == 0)
 		{
 			m_frame = 0;
 			if (s_gameState.CheckForAllUnlock())
