@@ -347,11 +347,11 @@ public class SimulationControllerBase : ProgressGameBase
 			m_outputLabel.text = output;
 		}
 		
-		long output_1 = 0;
+		long runTicks = 0;
 		// Copying the ticks into a local this way keeps the main thread from reading a
 		// half-written 64-bit value from the worker.
-		Interlocked.Exchange( ref output_1, m_realRunTimeTicks );
-		m_realRunTime = TimeSpan.FromTicks( output_1 );
+		Interlocked.Exchange( ref runTicks, m_realRunTimeTicks );
+		m_realRunTime = TimeSpan.FromTicks( runTicks );
 	}
 	
 	[ContextMenu( "Set TSV Output Directory" )]
@@ -452,11 +452,7 @@ public class SimulationControllerBase : ProgressGameBase
 		
 		TimeSpan time = TimeSpan.FromSeconds( current.m_timePassed );
 		m_daysPlayed = time.Days;
-		
-		time = TimeSpan.FromSeconds( current.m_timePassed );
 		m_hoursPlayed = time.Hours;
-
-		time = TimeSpan.FromSeconds( current.m_timePassed );
 		m_minutesPlayed = time.Minutes;
 			
 		m_investorsAvailable = InvestorsController.NewInvestorsClaimable( current.m_tile.m_state ).ToString( "E" );
@@ -470,14 +466,10 @@ public class SimulationControllerBase : ProgressGameBase
 		double hoursToComplete = current.m_tile.m_timeToComplete / (3600.0);
 		m_timeToComplete = Currency.Value(hoursToComplete, false, 5, 3) + " " + Currency.GetDenomination(hoursToComplete, 2).ToUpper();
 		
-		// Filled by nothing here; the counter indexes m_mineProgressStatsArr, which holds ten
-		// slots.
-		double[] pps = new double[ 30 ];
+		// The counter indexes m_mineProgressStatsArr, which holds ten slots.
 		int counter = 0;
-		foreach( KeyValuePair< string, ProgressController.PCState > state_1 in current.m_state.m_progressControllerState )
+		foreach( ProgressController.PCState state in current.m_state.m_progressControllerState.Values )
 		{
-			string id = state_1.Key;
-			ProgressController.PCState state = state_1.Value;
 			m_mineProgressStatsArr[ counter ] = "Mine" + counter + 
 				":\t" + ( state.m_fundsLeft != 0 ? state.m_numberOwned.ToString() : "E" ) +
 				"\tProg " + ( 100.0f * state.TotalProgress() ).ToString( "f1" ) +
