@@ -56,11 +56,11 @@ public class LoadController : MonoBehaviour
 		if (!m_showedWelcome)
 		{
 			GameObject[] rootGameObjects = sceneByName.GetRootGameObjects();
-			foreach (GameObject gameObject in rootGameObjects)
+			foreach (GameObject root in rootGameObjects)
 			{
-				if (gameObject.name == "UI Root")
+				if (root.name == "UI Root")
 				{
-					gameObject.FindChild("popup_WelcomeBack").GetComponent<WelcomBackController>().StartCountdown(m_fadeTimeSec);
+					root.FindChild("popup_WelcomeBack").GetComponent<WelcomBackController>().StartCountdown(m_fadeTimeSec);
 					m_showedWelcome = true;
 				}
 			}

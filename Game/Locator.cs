@@ -50,14 +50,14 @@ public class Locator : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				GameObject gameObject = GameObject.Find("CoreServices");
-				if (gameObject == null)
+				GameObject coreServices = GameObject.Find("CoreServices");
+				if (coreServices == null)
 				{
 					CheckForCoreServices.LoadServices();
-					gameObject = GameObject.Find("CoreServices");
+					coreServices = GameObject.Find("CoreServices");
 				}
-				GameUtils.Log.Assert(gameObject != null, "Cant find the CoreServices Object in the scene");
-				instance = gameObject.GetComponent<Locator>();
+				GameUtils.Log.Assert(coreServices != null, "Cant find the CoreServices Object in the scene");
+				instance = coreServices.GetComponent<Locator>();
 				GameUtils.Log.Assert(instance != null, "Locator object does not have a Locator component attached");
 			}
 			return instance;

@@ -11,7 +11,7 @@ public class LogCapture : ProgressGameBase
 
 	public static string m_logOutput = string.Empty;
 
-	private static AndroidJavaClass _class;
+	private static AndroidJavaClass s_logCaptureClass;
 
 	public override void ChildStart()
 	{
@@ -21,11 +21,11 @@ public class LogCapture : ProgressGameBase
 	private static string _CaptureLog()
 	{
 		Debug.Log("Getting logcat");
-		if (_class == null)
+		if (s_logCaptureClass == null)
 		{
-			_class = new AndroidJavaClass("com.lanvivo.claimaddictlib.ClaimAddictionFragment");
+			s_logCaptureClass = new AndroidJavaClass("com.lanvivo.claimaddictlib.ClaimAddictionFragment");
 		}
-		return _class.CallStatic<string>("captureLogCat");
+		return s_logCaptureClass.CallStatic<string>("captureLogCat");
 	}
 
 	/// <summary>
